@@ -758,13 +758,13 @@ public class CameraStates : MonoBehaviour {
 
 	public void OnBallCollision(){
 		// Slow motion is cut short when the ball hits something during the follow shot state.
-		if(camFsm.State == SuperShotState.FOLLOW_SHOT){
+		if(camFsm.State == (int)CameraManager.CamStates.followSuperShot){
 			LevelRoot.Instance.BroadcastMessage("StopRallenty", SendMessageOptions.DontRequireReceiver);
 			
 		}
 	}
 	public void OnBasket(bool perfect){
-		if(camFsm.State == SuperShotState.FOLLOW_SHOT){
+		if(camFsm.State == (int)CameraManager.CamStates.followSuperShot){
 			basketDone = true;			
 		}
 	}

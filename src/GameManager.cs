@@ -513,7 +513,7 @@ public class GameManager : Manager<GameManager>
 			}
 			gameHUD.UpdateTime(gameplayTime, timeIsRed);
 		}
-		ball.ShootResult = perfect ? Ball.ShootResultInfo.PerfectShot : Ball.ShootResultInfo.GreatShot;
+		ball.ShootResult = perfect ? Ball.ShootResultInfo.perfect_basket : Ball.ShootResultInfo.basket;
 		
 		if (GameHUD.IsBonusActive) {
 			GiveBonus(GameHUD.ActiveBonusType);
@@ -1019,7 +1019,7 @@ public class GameManager : Manager<GameManager>
 			if (!isSuperShotStarted) {
 				gameHUD.DisableFilmBars(true);
 
-				if (ball.ShootResult != Ball.ShootResultInfo.Miss || superShot) {
+				if (ball.ShootResult != Ball.ShootResultInfo.nothing || superShot) {
 					repeatShot = false;
 					if (gameType != GameTypes.TIME_ATTACK && gameType != GameTypes.TRUE_HELL) {
 						// At the midpoint, e.g. stage 5 of 10 or 5 of 11 through FloorToInt, the

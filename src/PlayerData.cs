@@ -133,9 +133,9 @@ public class PlayerData
 		HasPlayedTimeAttack	= PlayerPrefs.GetInt ("HasPlayedTimeAttack") > 0;
 		HasPlayedTrueHell	= PlayerPrefs.GetInt ("HasPlayedTrueHell") > 0;
 
-        // A missing key gives 0, so on a device with no save data firstPlay loads as false, unlike
-        // its initializer and Reset, which set true.
-        firstPlay = PlayerPrefs.GetInt("firstPlay", 0 ) > 0;
+        // A missing key gives 1, so on a device with no save data firstPlay loads as true, like
+        // its initializer and Reset.
+        firstPlay = PlayerPrefs.GetInt("firstPlay", 1 ) > 0;
         proUnlockedShown = (PlayerPrefs.GetInt("pro_unlockshown", 0) > 0);
         hellUnlockedShown = (PlayerPrefs.GetInt("hell_unlockshown", 0) > 0);
         timeAttackUnlockedShown = (PlayerPrefs.GetInt("timeAttack_unlockshown", 0) > 0);

@@ -118,7 +118,7 @@ public class PopupTutorial : MonoBehaviour
         // Starting play directly applies only while the small popup is shown during the tutorial
         // slideshow; every other case just closes the popup.
         if (name == "PopupTutorialSmall" &&
-            pManager.GameState == GameManager.GameStates.TUTORIAL &&
+            pManager.GameState == GameManager.GameStates.WaitStart &&
             Manager<CameraManager>.Get().CamState == CameraManager.CamStates.slideshow)
         {
             pManager.StartGameplaySession();
@@ -159,7 +159,7 @@ public class PopupTutorial : MonoBehaviour
         GameManager pManager = Manager<GameManager>.Get();
 
         if (name == "PopupTutorialSmall" &&
-            pManager.GameState == GameManager.GameStates.TUTORIAL &&
+            pManager.GameState == GameManager.GameStates.WaitStart &&
             Manager<CameraManager>.Get().CamState == CameraManager.CamStates.slideshow)
         {
             pManager.StartGameplaySession();

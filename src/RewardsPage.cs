@@ -1,4 +1,3 @@
-using Norronor.Framework.UI.Control;
 using DALTETEC.Core;
 using System.Collections.Generic;
 using UnityEngine;
@@ -304,11 +303,11 @@ public class RewardsPage : MonoBehaviour {
                 case GameManager.GameTypes.EASY:    playerType = 1; playerTypeString = "BEGINNER"; break;
                 case GameManager.GameTypes.PRO:     playerType = 2; playerTypeString = "PRO"; break;
                 case GameManager.GameTypes.HELL:    playerType = 3; playerTypeString = "INFERNO"; break;
-                case GameManager.GameTypes.TIME_ATTACK:   playerType = 4; playerTypeString = "TIME ATTACK"; break;
-                case GameManager.GameTypes.TRUE_HELL:   playerType = 5; playerTypeString = "BLAZING INFERNO"; break;
+                case GameManager.GameTypes.TIME_ATTACK:   playerType = 5; playerTypeString = "TIME ATTACK"; break;
+                case GameManager.GameTypes.TRUE_HELL:   playerType = 4; playerTypeString = "BLAZING INFERNO"; break;
             }
 
-            // playerType uses the 1 to 5 numbering of the player unlock indices above.
+            // playerType is the high-score board, numbered as PopupHighscores shows them.
             GameObject.FindGameObjectWithTag("GameManagers").GetComponent<NorronorAPIManager>().SaveHighscore(highScoreValue, playerType, playerTypeString);
 
             // Records when the score was sent. The continue button appears 2 seconds after this.
