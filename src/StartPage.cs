@@ -32,6 +32,7 @@ public class StartPage : MonoBehaviour
 		// Both lookups find only active objects, so these must be active at Awake.
 		m_pPlayer = GameObject.FindGameObjectWithTag("player_selection");
 		m_kPlayerLock = GameObject.Find("Lock_Player");
+		m_iPlayerSelectionIndex = PlayerData.playerId;
 	}
 	
 	void SetupButtons()

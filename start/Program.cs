@@ -156,7 +156,8 @@ public static class Host
 		return sb.ToString().TrimEnd('\n');
 	}
 
-	// "NAME: text, [Button] label, ..." for one visible object tree; empty texts are left out.
+	// "NAME: text, [Button] label, ..." for one visible object tree; empty texts are left out, a disabled
+	// button says so and a lone lock picture shows as (NAME).
 	static void Section(StringBuilder sb, GameObject top)
 	{
 		if (!top.activeInHierarchy)
@@ -177,9 +178,12 @@ public static class Host
 			if (button != null)
 			{
 				UITextField label = button.GetTextField();
-				items.Add("[" + c.name + "]" + (label == null || label.text == "" ? "" : " " + Flat(label.text)));
+				items.Add("[" + c.name + "]" + (label == null || label.text == "" ? "" : " " + Flat(label.text))
+					+ (button.State == Button.StateType.Disabled ? " (disabled)" : ""));
 				continue;
 			}
+			if (field == null && c.childCount == 0 && c.name.StartsWith("Lock") && c.GetComponent<Renderer>() != null)
+				items.Add("(" + c.name + ")");  // a lock drawn over a locked character
 			if (field != null && field.text != "")
 				items.Add(c.name + ": " + Flat(field.text));
 			Collect(c, items);

@@ -77,7 +77,10 @@ static class UiScene
 	{
 		GameObject go = SceneKit.Node("LanguageSelector", ui);
 		go.AddComponent<LocalizationUtils>();
-		go.AddComponent<LocalizationsManager>().Xml = StartupScene.Xml("localization");
+		LocalizationsManager strings = go.AddComponent<LocalizationsManager>();
+		strings.Xml = StartupScene.Xml("localization");
+		// Wired in the inspector: the strings' first load reaches the texts registered before it (PopupReminder).
+		strings.Listeners.Add(go);
 		go.AddComponent<LanguageSelector>().SelectorType = global::LanguageSelector.Type.POPUP;
 		GameObject flags = SceneKit.Node("FlagStates", UiKit.Btn("FlagButton", go, "OnFlagClick").gameObject);
 		foreach (string lang in new[] { "en", "it" })

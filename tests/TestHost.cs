@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Boots the start's scenes on a save folder of the test's own and types commands, as a person would.
+static class TestHost
+{
+	public static string NewSaveDir()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Path.GetRandomFileName());
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// Starts the game and runs until the presentation page is up; returns the screen.
+	public static string Boot(string url = "", string saveDir = null)
+	{
+		FreshStatics();
+		Host.Start(url, saveDir ?? NewSaveDir());
+		return Host.Do("wait 6");
+	}
+
+	public static string Do(params string[] commands)
+	{
+		string screen = null;
+		foreach (string command in commands)
+			screen = Host.Do(command);
+		return screen;
+	}
+
+	// Each test is a new launch of the game: every static of the game's classes goes back to the value a new
+	// process gives it, read once from a second, untouched copy of the game's assembly.
+	static List<KeyValuePair<FieldInfo, object>> freshStatics;
+
+	public static void FreshStatics()
+	{
+		if (freshStatics == null)
+			freshStatics = ReadFreshStatics();
+		foreach (KeyValuePair<FieldInfo, object> f in freshStatics)
+			f.Key.SetValue(null, f.Value is System.Array ? ((System.Array)f.Value).Clone() : f.Value);
+	}
+
+	static List<KeyValuePair<FieldInfo, object>> ReadFreshStatics()
+	{
+		const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		List<KeyValuePair<FieldInfo, object>> list = new List<KeyValuePair<FieldInfo, object>>();
+		Assembly game = typeof(GameManager).Assembly;
+		AssemblyLoadContext context = new AssemblyLoadContext("fresh-statics", true);
+		Assembly copy = context.LoadFromAssemblyPath(game.Location);
+		foreach (System.Type type in game.GetTypes())
+		{
+			System.Type twin = copy.GetType(type.FullName);
+			if (type.ContainsGenericParameters || twin == null)
+				continue;
+			foreach (FieldInfo field in type.GetFields(all))
+			{
+				if (field.IsLiteral || field.IsInitOnly)
+					continue;
+				object value = twin.GetField(field.Name, all).GetValue(null);
+				if (value != null && field.FieldType.IsEnum)
+					value = System.Enum.ToObject(field.FieldType, System.Convert.ToInt64(value, CultureInfo.InvariantCulture));
+				if (value == null || field.FieldType.IsInstanceOfType(value))
+					list.Add(new KeyValuePair<FieldInfo, object>(field, value));
+			}
+		}
+		context.Unload();
+		return list;
+	}
+}
