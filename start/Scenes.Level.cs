@@ -68,7 +68,9 @@ static class LevelScenes
 		for (int i = 0; i < 6; i++)
 		{
 			GameObject flash = Node("FxStadiumFlash" + i, root, new Vector3(i % 2 == 0 ? -14f : 14f, 6f, (i / 2) * 8f), "FxStadiumFlash");
-			flash.AddComponent<ParticleSystem>();
+			ParticleSystem ps = flash.AddComponent<ParticleSystem>();
+			ps.playOnAwake = false;
+			ps.loop = false;
 		}
 	}
 
@@ -123,7 +125,7 @@ static class LevelScenes
 		GameObject players = Node("Players", root, Vector3.zero, "Players");
 		GameObject shooter = Node("Player", players, Vector3.zero);
 		PlayerAnimation pa = shooter.AddComponent<PlayerAnimation>();
-		shooter.AddComponent<PlayerGfxConfiguration>();
+		UiKit.FillTextures(shooter.AddComponent<PlayerGfxConfiguration>());
 		FaceGfxConfiguration face = shooter.AddComponent<FaceGfxConfiguration>();
 		face.isPlayer = true;
 		face.faces = new List<FaceGfxConfiguration.FaceTextures>();
@@ -148,7 +150,7 @@ static class LevelScenes
 	{
 		GameObject jumper = Node("PlayerJumping", root, new Vector3(0f, 0f, 8f));
 		PlayerJumpingAnimation jump = jumper.AddComponent<PlayerJumpingAnimation>();
-		jumper.AddComponent<OpponentGfxConfiguration>().opponentConfigurationId = 2;
+		Opponent(jumper, 2);
 		GameObject model = Rig(jumper, "mnb_opponent_jumping", new Vector3(0.3f, 1f, 0.3f),
 			"JumpingStay", 1f, "Jumping", 2f, "OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
 		jump.player = model;
@@ -159,7 +161,7 @@ static class LevelScenes
 
 		GameObject sitter = Node("PlayerBasketRotation", root, new Vector3(0f, 0f, 13.17951f));
 		PlayerBasketRotationAnimation rot = sitter.AddComponent<PlayerBasketRotationAnimation>();
-		sitter.AddComponent<OpponentGfxConfiguration>().opponentConfigurationId = 0;
+		Opponent(sitter, 0);
 		model = Rig(sitter, "mnb_opponent_rotation", new Vector3(0.3f, 1f, 0.3f),
 			"RotatingBasketStay", 1f, "RotatingBasket", 2f, "RotatingBasketEnd", 2f, "OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
 		rot.player = model;
@@ -170,7 +172,7 @@ static class LevelScenes
 
 		GameObject hanger = Node("PlayerBasketUpDown", root, new Vector3(0f, 0f, 13.17951f));
 		PlayerBasketUpDownAnimation upDown = hanger.AddComponent<PlayerBasketUpDownAnimation>();
-		hanger.AddComponent<OpponentGfxConfiguration>().opponentConfigurationId = 1;
+		Opponent(hanger, 1);
 		model = Rig(hanger, "mnb_opponent_updown", new Vector3(0.3f, 1f, 0.3f),
 			"AttachToBasketStay", 1f, "AttachToBasketPrepare", 1f, "AttachToBasket", 2f, "AttachToBasketLoop", 1f, "AttachToBasketEnd", 1.5f,
 			"OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
@@ -210,6 +212,13 @@ static class LevelScenes
 		foreach (string part in new[] { "band", "beard", "moustache", "hair1", "hair2", "hair3", "hair4", "hair5" })
 			Mesh(Node(part, head, Vector3.zero), "mnb_pl_" + part);
 		return model;
+	}
+
+	static void Opponent(GameObject go, int look)
+	{
+		OpponentGfxConfiguration gfx = go.AddComponent<OpponentGfxConfiguration>();
+		gfx.opponentConfigurationId = look;
+		UiKit.FillTextures(gfx);
 	}
 
 	static GameObject Pelvis(GameObject model)
@@ -283,7 +292,6 @@ static class LevelScenes
 		fsm.startState = (int)CameraManager.CamStates.freeze;
 		go.AddComponent<CameraInterpolator>();
 		CameraStates cs = go.AddComponent<CameraStates>();
-		cs.IdlePivot = Vector3.zero;
 		cs.IdleSourceOffset = new Vector3(0f, 2.5f, -4f);
 		cs.IdleTargetOffset = new Vector3(0f, 2.5f, 6f);
 		cs.happySourceOffset = new Vector3(0.8f, 1.7f, 3.5f);
@@ -330,7 +338,6 @@ static class LevelScenes
 		UiKit.Text("textField", UiKit.Anim(Node("animation", p, Vector3.zero), "flyer_last_shot", 3.5f).gameObject);
 	}
 
-
 	// ---- editor-like helpers ----
 
 	static GameObject Node(string name, GameObject parent, Vector3 localPosition, string tag = null, bool active = true)
@@ -362,12 +369,11 @@ static class LevelScenes
 	}
 
 	// An Animation with placeholder clips, given as name, length pairs.
-	static Animation Anim(GameObject go, params object[] clips)
+	static void Anim(GameObject go, params object[] clips)
 	{
 		Animation anim = go.AddComponent<Animation>();
 		for (int i = 0; i < clips.Length; i += 2)
 			anim.AddClip(new AnimationClip { name = (string)clips[i], length = (float)clips[i + 1] }, (string)clips[i]);
-		return anim;
 	}
 
 	static void Mesh(GameObject go, string material)
@@ -384,6 +390,7 @@ static class LevelScenes
 		go.AddComponent<SkinnedMeshRenderer>().sharedMaterials = mats;
 	}
 
+	// An inspector-assigned sound (not loaded from Resources).
 	static AudioClip Sound(string name)
 	{
 		return new AudioClip(name, 0.5f);

@@ -26,6 +26,38 @@ static class TestHost
 		return Host.Do("wait 6");
 	}
 
+	// Puts the mouse where the game's own preview (Utils' ballistics from the ball start to the aim point on
+	// the aim plane) drops the ball closest to the hoop's centre, or `missBy` metres beyond it.
+	public static string AimAtBasket(float missBy = 0f)
+	{
+		InputManager input = Object.FindObjectOfType<InputManager>();
+		Vector3 hoop = GameObject.FindGameObjectWithTag("Basket").transform.position;
+		int mask = 1 << LayerMask.NameToLayer("aimPlane");
+		float best = float.MaxValue;
+		Vector3 bestMouse = Vector3.zero;
+		for (int x = 0; x < Screen.width; x += 6)
+			for (int y = 0; y < Screen.height; y += 6)
+			{
+				RaycastHit hit;
+				if (!Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(x, y, 0)), out hit, 100, mask)
+					|| hit.point.y <= hoop.y)
+					continue;
+				Vector3 start = input.BallStartPos;
+				Vector3? fall = Utils.PredictPosByY(start, Utils.ComputeStartVel(start, hit.point), hoop.y);
+				if (fall == null)
+					continue;
+				Vector3 off = fall.Value - hoop;
+				off.y = 0;
+				float miss = Mathf.Abs(off.magnitude - missBy);
+				if (miss < best)
+				{
+					best = miss;
+					bestMouse = new Vector3(x, y, 0);
+				}
+			}
+		return Host.Do("mouse " + bestMouse.x + " " + bestMouse.y);
+	}
+
 	public static string Do(params string[] commands)
 	{
 		string screen = null;
