@@ -216,7 +216,11 @@ public static class Host
 	{
 		sb.Append("game ").Append(game.GameState).Append(" | mode ").Append(game.GameType)
 			.Append(" | score ").Append(game.Score).Append(" | time ").Append(game.GameplayTime.ToString("0.0", CultureInfo.InvariantCulture))
-			.Append(" | session ").Append(game.GetSession()).Append('\n');
+			.Append(" | session ").Append(game.GetSession());
+		CameraManager camera = Manager<CameraManager>.Get();
+		if (camera != null)
+			sb.Append(" | camera ").Append(camera.CamState);
+		sb.Append('\n');
 		Camera cam = Camera.main;
 		if (cam == null)
 			return;
@@ -225,6 +229,81 @@ public static class Host
 		InputManager input = levels == null ? null : levels.GetComponent<InputManager>();
 		sb.Append("aim: basket ").Append(basket == null ? "-" : Pixel(cam, basket.transform.position))
 			.Append(" | ball start ").Append(input == null ? "-" : Pixel(cam, input.BallStartPos)).Append(" (mouse X Y, then press)\n");
+		// What the player sees of the shot: the preview's arrow (a valid aim, with its dots) or cross, the ghost line
+		// of a missed shot, and the ball in flight.
+		GameObject ball = GameObject.FindGameObjectWithTag("Ball");
+		BallTrajectory preview = ball == null ? null : ball.GetComponent<BallTrajectory>();
+		List<string> seen = new List<string>();
+		if (preview != null && preview.trajectoryArrow != null && preview.trajectoryArrow.activeSelf)
+		{
+			int dots = 0;
+			foreach (GameObject root in Engine.Roots)
+				if (root.activeSelf && root.name.StartsWith(preview.DotPrefab.name))
+					dots++;
+			seen.Add("arrow " + Pixel(cam, preview.trajectoryArrow.transform.position) + ", " + dots + " dots");
+		}
+		else if (preview != null && preview.trajectoryCross != null && preview.trajectoryCross.activeSelf)
+			seen.Add("cross " + Pixel(cam, preview.trajectoryCross.transform.position));
+		if (preview != null && LevelRoot.Instance != null)
+			foreach (Transform line in LevelRoot.Instance.Root)
+			{
+				MeshRenderer r = line.GetComponent<MeshRenderer>();
+				MeshFilter f = line.GetComponent<MeshFilter>();
+				if (r != null && f != null && r.sharedMaterial == preview.PolylineGhostMaterial && f.sharedMesh.vertices.Length > 2)
+					seen.Add("ghost line");
+			}
+		if (seen.Count > 0)
+			sb.Append("preview: ").Append(string.Join(", ", seen)).Append('\n');
+		if (ball != null && ball.GetComponent<Renderer>().enabled)
+			sb.Append("ball: ").Append(Pixel(cam, ball.transform.position)).Append('\n');
+		// The shooter's clip and face (default, happy or sad texture of the shown head).
+		GameObject players = GameObject.FindGameObjectWithTag("Players");
+		PlayerAnimation shooter = players == null ? null : players.GetComponent<PlayersManager>().playerGo.GetComponent<PlayerAnimation>();
+		if (shooter != null && shooter.player != null)
+		{
+			List<string> clips = new List<string>();
+			foreach (AnimationState s in shooter.player.animation)
+				if (shooter.player.animation.IsPlaying(s.name))
+					clips.Add(s.name);
+			string face = "-";
+			foreach (SkinnedMeshRenderer head in shooter.player.GetComponentsInChildren<SkinnedMeshRenderer>())
+				if (head.name.StartsWith("head") && head.gameObject.activeInHierarchy && head.material.mainTexture != null)
+					face = head.material.mainTexture.name;
+			sb.Append("shooter: ").Append(clips.Count == 0 ? "-" : string.Join(" ", clips)).Append(" | face ").Append(face).Append('\n');
+		}
+		Court(sb, game);
+	}
+
+	// The opponents on court with their clips, and what the super shot adds: film bars and slow motion.
+	static void Court(StringBuilder sb, GameManager game)
+	{
+		List<string> seen = new List<string>();
+		PlayerJumpingAnimation jumper = Object.FindObjectOfType<PlayerJumpingAnimation>();
+		PlayerBasketUpDownAnimation hanger = Object.FindObjectOfType<PlayerBasketUpDownAnimation>();
+		PlayerBasketRotationAnimation sitter = Object.FindObjectOfType<PlayerBasketRotationAnimation>();
+		if (jumper != null)
+			Opponent(seen, jumper.name, jumper.playerGfx, jumper.player);
+		if (hanger != null)
+			Opponent(seen, hanger.name, hanger.playerGfx, hanger.player);
+		if (sitter != null)
+			Opponent(seen, sitter.name, sitter.playerGfx, sitter.player);
+		if (game.gameHUD != null && game.gameHUD.filmBars != null && game.gameHUD.filmBars.activeInHierarchy)
+			seen.Add("film bars");
+		if (TimeManager.Instance != null && TimeManager.Instance.MasterSource.TimeMultiplier < 1f)
+			seen.Add("slow motion x" + TimeManager.Instance.MasterSource.TimeMultiplier.ToString("0.00", CultureInfo.InvariantCulture));
+		if (seen.Count > 0)
+			sb.Append("court: ").Append(string.Join(" | ", seen)).Append('\n');
+	}
+
+	static void Opponent(List<string> seen, string name, GameObject gfx, GameObject model)
+	{
+		if (gfx == null || !gfx.activeInHierarchy)
+			return;
+		List<string> clips = new List<string>();
+		foreach (AnimationState s in model.animation)
+			if (model.animation.IsPlaying(s.name))
+				clips.Add(s.name);
+		seen.Add(name + " " + (clips.Count == 0 ? "-" : string.Join(" ", clips)));
 	}
 
 	static string Pixel(Camera cam, Vector3 world)

@@ -32,15 +32,18 @@ static class LevelScenes
 		GameObject root = Node("Root", null, Vector3.zero);
 		root.AddComponent<LevelRoot>();
 
+		// First under the root, so that InputManager reads the mouse before the ball and its preview use the aim
+		// in the same frame (a one-frame lag would leave the preview drawn for the previous mouse position).
+		GameObject levels = Node("LevelsManager", root, Vector3.zero, "LevelsManager");
+		levels.AddComponent<LevelsManager>().ballTexture = UiKit.Texture("ball_diffuse");
+		levels.AddComponent<InputManager>().debugGo = Node("AimDebug", root, Vector3.zero);
+
 		Court(root, arena);
 		GameObject basketRoot = Basket(root);
 		Shooter(root);
 		BallObject(root);
 		MainCamera(root, firstShow);
 
-		GameObject levels = Node("LevelsManager", root, Vector3.zero, "LevelsManager");
-		levels.AddComponent<LevelsManager>().ballTexture = UiKit.Texture("ball_diffuse");
-		levels.AddComponent<InputManager>().debugGo = Node("AimDebug", root, Vector3.zero);
 		GameObject aim = Node("AimPlane", root, Vector3.zero, "AimPlane");
 		aim.layer = LayerMask.NameToLayer("aimPlane");
 		// A vertical plane through the shot line: InputManager turns it so its thin local y axis points sideways.
@@ -194,7 +197,7 @@ static class LevelScenes
 		GameObject player = Node("player", model, Vector3.zero);
 		player.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
 		for (int i = 1; i <= 3; i++)
-			Skinned(Node("head" + i, player, Vector3.zero), "mnb_pl_skin_head" + i);
+			Skinned(Node("head" + i, player, Vector3.zero), "mnb_pl_face", "mnb_pl_skin_head" + i);  // face first: FaceGfxConfiguration's .material
 		Skinned(Node("body", player, Vector3.zero), "mnb_pl_suit", "mnb_pl_skin", "mnb_pl_shoes", "mnb_pl_hair");
 		GameObject pelvis = Node("Bip01 Pelvis", Node("Bip01", player, Vector3.zero), new Vector3(0f, 0f, 1f));
 		GameObject spine = Node("Bip01 Spine", pelvis, new Vector3(0f, 0f, 0.1f));

@@ -26,36 +26,32 @@ static class TestHost
 		return Host.Do("wait 6");
 	}
 
-	// Puts the mouse where the game's own preview (Utils' ballistics from the ball start to the aim point on
-	// the aim plane) drops the ball closest to the hoop's centre, or `missBy` metres beyond it.
+	// Puts the mouse on the aim plane point whose launch (the game's preview: Utils' ballistics from the ball start)
+	// drops the ball into the hoop, or `missBy` metres short of it. The arc peaks well above the hoop, so that the
+	// ball comes down steeply through the rim instead of skimming its front; a shot that lands on the hoop's centre
+	// needs no InputCorrection, so the plane the mouse hits is the one the shot uses.
 	public static string AimAtBasket(float missBy = 0f)
 	{
-		InputManager input = Object.FindObjectOfType<InputManager>();
+		Vector3 start = Object.FindObjectOfType<InputManager>().BallStartPos;
 		Vector3 hoop = GameObject.FindGameObjectWithTag("Basket").transform.position;
-		int mask = 1 << LayerMask.NameToLayer("aimPlane");
-		float best = float.MaxValue;
-		Vector3 bestMouse = Vector3.zero;
-		for (int x = 0; x < Screen.width; x += 6)
-			for (int y = 0; y < Screen.height; y += 6)
-			{
-				RaycastHit hit;
-				if (!Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(x, y, 0)), out hit, 100, mask)
-					|| hit.point.y <= hoop.y)
-					continue;
-				Vector3 start = input.BallStartPos;
-				Vector3? fall = Utils.PredictPosByY(start, Utils.ComputeStartVel(start, hit.point), hoop.y);
-				if (fall == null)
-					continue;
-				Vector3 off = fall.Value - hoop;
-				off.y = 0;
-				float miss = Mathf.Abs(off.magnitude - missBy);
-				if (miss < best)
-				{
-					best = miss;
-					bestMouse = new Vector3(x, y, 0);
-				}
-			}
-		return Host.Do("mouse " + bestMouse.x + " " + bestMouse.y);
+		Vector3 ahead = hoop - start;
+		ahead.y = 0;
+		float distance = ahead.magnitude - missBy;
+		Vector3 top = Vector3.up * (hoop.y - start.y + 1f + 0.25f * ahead.magnitude);
+		float near = 0f, far = distance;
+		for (int i = 0; i < 30; i++)
+		{
+			float mid = (near + far) / 2;
+			Vector3? fall = Utils.PredictPosByY(start, Utils.ComputeStartVel(start, start + top + ahead.normalized * mid), hoop.y);
+			Vector3 run = fall.Value - start;
+			run.y = 0;
+			if (run.magnitude < distance)
+				near = mid;
+			else
+				far = mid;
+		}
+		Vector3 mouse = Camera.main.WorldToScreenPoint(start + top + ahead.normalized * near);
+		return Host.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", mouse.x, mouse.y));
 	}
 
 	public static string Do(params string[] commands)

@@ -43,9 +43,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class Animation : Behaviour
+	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		List<AnimationState> m_States = new List<AnimationState>();
+
+		/// <summary>`foreach (AnimationState s in animation)` goes over the states made so far.</summary>
+		public System.Collections.IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
 		Dictionary<string, AnimationClip> m_Clips = new Dictionary<string, AnimationClip>();
 
 		/// <summary>The default clip, played when the object is activated (if playAutomatically).</summary>
