@@ -63,7 +63,10 @@ static class LevelScenes
 	// Floor, ground collider and (arenas) the stadium flashes.
 	static void Court(GameObject root, bool arena)
 	{
-		Mesh(Node(arena ? "Arena" : "Courtyard", root, Vector3.zero), arena ? "arena_court" : "courtyard_floor");
+		GameObject floor = Node(arena ? "Arena" : "Courtyard", root, Vector3.zero);
+		Mesh(floor, arena ? "arena_court" : "courtyard_floor");
+		floor.AddComponent<SurfaceReflection>();  // the floor's reflection, off while paused
+		floor.AddComponent<SurfaceReflectionDisablerOnPause>();
 		GameObject ground = Node("GroundCollider", root, Vector3.zero);
 		Box(ground, new Vector3(0f, -0.5f, 5f), new Vector3(60f, 1f, 60f), false);
 		if (!arena)
@@ -265,7 +268,7 @@ static class LevelScenes
 		ball.backboardClip = Sound("ball_backboard");
 		ball.kickFiredSnd = Sound("ball_fire_loop");
 		ball.fxFireEffect = Prefab("FxBallFire", p => p.AddComponent<ParticleSystem>());
-		ball.fxSuperShotEffect = Prefab("FxSuperShot", p => p.AddComponent<ParticleSystem>());
+		ball.fxSuperShotEffect = Prefab("FxSuperShot", p => { p.AddComponent<ParticleSystem>(); p.AddComponent<CFX_AutoRotate>().rotation = new Vector3(0f, 0f, 360f); });
 
 		BallTrajectory bt = go.AddComponent<BallTrajectory>();
 		bt.trajectoryArrowPrefab = Prefab("TrajectoryArrow", p => Mesh(p, "trajectory_arrow"));

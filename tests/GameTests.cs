@@ -371,6 +371,7 @@ public class GameTests
 
 			Ball ball = TheBall;
 			GameObject net = GameObject.Find("Cloth").transform.GetChild(0).gameObject;
+			SurfaceReflection reflection = Object.FindObjectOfType<SurfaceReflection>();
 			foreach (string[] pair in new[] { new[] { "click NavBarInGame/PauseButton", "click NavBarInGame/PlayButton" }, new[] { "blur", "click ResumeButton" } })
 			{
 				screen = TestHost.Do(pair[0]);
@@ -379,6 +380,7 @@ public class GameTests
 				Assert.True(TimeManager.Instance.MasterSource.IsPaused);
 				Assert.Contains("[PlayButton], [ExitButton]", Line(screen, "NavBarInGame"));
 				Assert.False(net.activeSelf);
+				Assert.False(reflection.enabled);
 				TestHost.Do("wait 1");
 				Assert.Equal(at, ball.transform.position);
 				Assert.Equal(time, Game.GameplayTime);
@@ -391,7 +393,7 @@ public class GameTests
 				Assert.Contains("[PauseButton], [ExitButton]", Line(screen, "NavBarInGame"));
 				Assert.NotEqual(at, ball.transform.position);
 				Assert.True(Game.GameplayTime < time);
-				Assert.True(net.activeSelf);
+				Assert.True(net.activeSelf && reflection.enabled);
 				Assert.Contains(LevelRoot.Instance.GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
 			}
 			log.Clean();
