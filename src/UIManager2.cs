@@ -152,10 +152,7 @@ public class UIManager2 : Manager<UIManager2>
 			return;
 		}
 
-		UIPopup popup = FrontPopup;
-		popupStack.RemoveAt(popupStack.Count - 1);
-		HidePopup(popup);
-
+		HideFrontPopup();
 		ResumeWhenNoPausingPopup();
 	}
 
@@ -166,9 +163,7 @@ public class UIManager2 : Manager<UIManager2>
 	{
 		while (popupStack.Count > 0)
 		{
-			UIPopup popup = FrontPopup;
-			popupStack.RemoveAt(popupStack.Count - 1);
-			HidePopup(popup);
+			HideFrontPopup();
 		}
 
 		ResumeWhenNoPausingPopup();
@@ -209,10 +204,13 @@ public class UIManager2 : Manager<UIManager2>
 	}
 
 	/// <summary>
-	/// OnHide is sent while the popup is still active, since inactive objects get no messages.
+	/// Takes the top popup off the stack and hides it. OnHide is sent while the popup is still
+	/// active, since inactive objects get no messages.
 	/// </summary>
-	private void HidePopup(UIPopup popup)
+	private void HideFrontPopup()
 	{
+		UIPopup popup = FrontPopup;
+		popupStack.RemoveAt(popupStack.Count - 1);
 		popup.SendMessage("OnHide", popup, SendMessageOptions.DontRequireReceiver);
 		popup.gameObject.SetActive(false);
 		BroadcastMessage("OnShowOrRemovePopup", popup, SendMessageOptions.DontRequireReceiver);

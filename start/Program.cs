@@ -15,7 +15,6 @@ public static class Host
 		Engine.Reset();
 		Application.srcValue = url ?? "";
 		Application.persistentDataPath = saveDir;
-		Application.dataPath = Path.Combine(System.AppContext.BaseDirectory, "Assets");
 		StartupScene.Register();
 		UiScene.Register();
 		LevelScenes.Register();
@@ -261,15 +260,11 @@ public static class Host
 		PlayerAnimation shooter = players == null ? null : players.GetComponent<PlayersManager>().playerGo.GetComponent<PlayerAnimation>();
 		if (shooter != null && shooter.player != null)
 		{
-			List<string> clips = new List<string>();
-			foreach (AnimationState s in shooter.player.animation)
-				if (shooter.player.animation.IsPlaying(s.name))
-					clips.Add(s.name);
 			string face = "-";
 			foreach (SkinnedMeshRenderer head in shooter.player.GetComponentsInChildren<SkinnedMeshRenderer>())
 				if (head.name.StartsWith("head") && head.gameObject.activeInHierarchy && head.material.mainTexture != null)
 					face = head.material.mainTexture.name;
-			sb.Append("shooter: ").Append(clips.Count == 0 ? "-" : string.Join(" ", clips)).Append(" | face ").Append(face).Append('\n');
+			sb.Append("shooter: ").Append(Playing(shooter.player.animation)).Append(" | face ").Append(face).Append('\n');
 		}
 		Court(sb, game);
 	}
@@ -299,11 +294,17 @@ public static class Host
 	{
 		if (gfx == null || !gfx.activeInHierarchy)
 			return;
+		seen.Add(name + " " + Playing(model.animation));
+	}
+
+	// The names of the clips playing, or "-".
+	static string Playing(Animation animation)
+	{
 		List<string> clips = new List<string>();
-		foreach (AnimationState s in model.animation)
-			if (model.animation.IsPlaying(s.name))
+		foreach (AnimationState s in animation)
+			if (animation.IsPlaying(s.name))
 				clips.Add(s.name);
-		seen.Add(name + " " + (clips.Count == 0 ? "-" : string.Join(" ", clips)));
+		return clips.Count == 0 ? "-" : string.Join(" ", clips);
 	}
 
 	static string Pixel(Camera cam, Vector3 world)
@@ -327,9 +328,7 @@ public static class Host
 				return 2;
 			}
 		}
-		string save = System.Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
-		if (string.IsNullOrEmpty(save))
-			save = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".basket-arcade-save");
+		string save = Application.persistentDataPath;  // GAME_SAVE_DIR, or a folder in the user's home
 		Directory.CreateDirectory(save);
 		Start(url, save);
 		string line;

@@ -9,6 +9,7 @@ static class SceneKit
 		if (parent != null)
 			go.transform.parent = parent;
 		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
 		if (tag != null)
 			go.tag = tag;
 		if (!active)

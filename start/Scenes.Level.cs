@@ -134,9 +134,7 @@ static class LevelScenes
 		UiKit.FillTextures(shooter.AddComponent<PlayerGfxConfiguration>());
 		FaceGfxConfiguration face = shooter.AddComponent<FaceGfxConfiguration>();
 		face.isPlayer = true;
-		face.faces = new List<FaceGfxConfiguration.FaceTextures>();
-		for (int i = 1; i <= 6; i++)
-			face.faces.Add(new FaceGfxConfiguration.FaceTextures { defaultTexture = UiKit.Texture("face" + i), happyTexture = UiKit.Texture("face" + i + "_happy"), sadTexture = UiKit.Texture("face" + i + "_sad") });
+		UiKit.Faces(face);
 		players.AddComponent<PlayersManager>().playerGo = shooter;
 
 		GameObject model = Rig(shooter, "mnb_player", new Vector3(0f, 2.2f, 0.3f),
@@ -200,8 +198,8 @@ static class LevelScenes
 		GameObject player = Node("player", model, Vector3.zero);
 		player.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
 		for (int i = 1; i <= 3; i++)
-			Skinned(Node("head" + i, player, Vector3.zero), "mnb_pl_face", "mnb_pl_skin_head" + i);  // face first: FaceGfxConfiguration's .material
-		Skinned(Node("body", player, Vector3.zero), "mnb_pl_suit", "mnb_pl_skin", "mnb_pl_shoes", "mnb_pl_hair");
+			UiKit.Skinned(Node("head" + i, player, Vector3.zero), "mnb_pl_face", "mnb_pl_skin_head" + i);  // face first: FaceGfxConfiguration's .material
+		UiKit.Skinned(Node("body", player, Vector3.zero), "mnb_pl_suit", "mnb_pl_skin", "mnb_pl_shoes", "mnb_pl_hair");
 		GameObject pelvis = Node("Bip01 Pelvis", Node("Bip01", player, Vector3.zero), new Vector3(0f, 0f, 1f));
 		GameObject spine = Node("Bip01 Spine", pelvis, new Vector3(0f, 0f, 0.1f));
 		foreach (string side in new[] { "L", "R" })
@@ -350,7 +348,6 @@ static class LevelScenes
 	{
 		GameObject go = SceneKit.Node(name, parent, tag, active);
 		go.transform.localPosition = localPosition;
-		go.transform.localRotation = Quaternion.identity;
 		return go;
 	}
 
@@ -386,14 +383,6 @@ static class LevelScenes
 	{
 		go.AddComponent<MeshFilter>().sharedMesh = UiKit.Mesh(go.name);
 		go.AddComponent<MeshRenderer>().sharedMaterial = UiKit.Material(material);
-	}
-
-	static void Skinned(GameObject go, params string[] materials)
-	{
-		Material[] mats = new Material[materials.Length];
-		for (int i = 0; i < mats.Length; i++)
-			mats[i] = UiKit.Material(materials[i], UiKit.Texture(materials[i]));
-		go.AddComponent<SkinnedMeshRenderer>().sharedMaterials = mats;
 	}
 
 	// An inspector-assigned sound (not loaded from Resources).

@@ -152,9 +152,9 @@ static class UiScene
 		ball.AddComponent<MeshFilter>().mesh = UiKit.Mesh("ball");
 		ball.AddComponent<MeshRenderer>().material = UiKit.Material("ball", UiKit.Texture("ball"));
 		GameObject player = SceneKit.Node("player", model);
-		Skinned(SceneKit.Node("body", player), "mnb_pl_suit", "mnb_pl_skin", "mnb_pl_shoes");
+		UiKit.Skinned(SceneKit.Node("body", player), "mnb_pl_suit", "mnb_pl_skin", "mnb_pl_shoes");
 		for (int i = 1; i <= 3; i++)
-			Skinned(SceneKit.Node("head" + i, player), "mnb_pl_skin_head");
+			UiKit.Skinned(SceneKit.Node("head" + i, player), "mnb_pl_skin_head");
 		GameObject spine = SceneKit.Node("Bip01 Spine", SceneKit.Node("Bip01 Pelvis", SceneKit.Node("Bip01", player)));
 		Chain(spine, "Bip01 L Thigh", "Bip01 L Calf", "Bip01 L Foot", "molla_L");
 		Chain(spine, "Bip01 R Thigh", "Bip01 R Calf", "Bip01 R Foot", "molla_R");
@@ -167,19 +167,7 @@ static class UiScene
 		}
 		UiKit.FillTextures(go.AddComponent<PlayerGfxConfiguration>());
 		FaceGfxConfiguration face = go.AddComponent<FaceGfxConfiguration>();
-		face.faces = new List<FaceGfxConfiguration.FaceTextures>();
-		for (int i = 1; i <= 6; i++)
-			face.faces.Add(new FaceGfxConfiguration.FaceTextures { defaultTexture = UiKit.Texture("face" + i), happyTexture = UiKit.Texture("face" + i + "_happy"), sadTexture = UiKit.Texture("face" + i + "_sad") });
-	}
-
-	static void Skinned(GameObject go, params string[] materials)
-	{
-		SkinnedMeshRenderer r = go.AddComponent<SkinnedMeshRenderer>();
-		r.sharedMesh = UiKit.Mesh(go.name);
-		Material[] m = new Material[materials.Length];
-		for (int i = 0; i < m.Length; i++)
-			m[i] = UiKit.Material(materials[i], UiKit.Texture(materials[i]));
-		r.materials = m;
+		UiKit.Faces(face);
 	}
 
 	// Nested children, each under the one before; returns the last.
@@ -397,6 +385,25 @@ static class UiKit
 		Material m = new Material(name);
 		m.mainTexture = texture;
 		return m;
+	}
+
+	// A skinned mesh with a blank mesh and one textured material per name, in order.
+	public static void Skinned(GameObject go, params string[] materials)
+	{
+		SkinnedMeshRenderer r = go.AddComponent<SkinnedMeshRenderer>();
+		r.sharedMesh = Mesh(go.name);
+		Material[] m = new Material[materials.Length];
+		for (int i = 0; i < m.Length; i++)
+			m[i] = Material(materials[i], Texture(materials[i]));
+		r.sharedMaterials = m;
+	}
+
+	// The six looks' face textures: default, happy and sad.
+	public static void Faces(FaceGfxConfiguration face)
+	{
+		face.faces = new List<FaceGfxConfiguration.FaceTextures>();
+		for (int i = 1; i <= 6; i++)
+			face.faces.Add(new FaceGfxConfiguration.FaceTextures { defaultTexture = Texture("face" + i), happyTexture = Texture("face" + i + "_happy"), sadTexture = Texture("face" + i + "_sad") });
 	}
 
 	// Gives every unset public Texture field of a component a blank texture named after the field.

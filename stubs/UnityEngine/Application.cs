@@ -27,7 +27,7 @@ namespace UnityEngine
 				string env = System.Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
 				if (!string.IsNullOrEmpty(env))
 					return env;
-				return System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".basket-game-save");
+				return System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".basket-arcade-save");
 			}
 			set => persistentPathSet = value;
 		}

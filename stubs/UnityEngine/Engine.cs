@@ -121,10 +121,10 @@ namespace UnityEngine
 		// Sends OnApplicationPause(bool) to every MonoBehaviour on active objects.
 		public static void SetApplicationPaused(bool paused)
 		{
-			foreach (MonoBehaviour mb in ActiveBehaviours())
+			foreach (MonoBehaviour mb in ActiveComponents<MonoBehaviour>())
 			{
 				System.Reflection.MethodInfo m = Messages.Magic(mb.GetType(), "OnApplicationPause", 1);
-				if (m != null && !mb.destroyed)
+				if (m != null)
 					Messages.Invoke(mb, m, new object[] { paused });
 			}
 		}
@@ -158,16 +158,6 @@ namespace UnityEngine
 			list.Add(go);
 			foreach (Transform child in go.transform.children.ToArray())
 				CollectActive(child.gameObject, list);
-		}
-
-		static List<MonoBehaviour> ActiveBehaviours()
-		{
-			List<MonoBehaviour> list = new List<MonoBehaviour>();
-			foreach (GameObject go in ActiveObjects())
-				foreach (Component c in go.components)
-					if (c is MonoBehaviour mb)
-						list.Add(mb);
-			return list;
 		}
 
 		internal static void AddRoot(GameObject go)
@@ -320,7 +310,7 @@ namespace UnityEngine
 
 		static void RunMagic(string name)
 		{
-			foreach (MonoBehaviour mb in ActiveBehaviours())
+			foreach (MonoBehaviour mb in ActiveComponents<MonoBehaviour>())
 			{
 				System.Reflection.MethodInfo m = Messages.Magic(mb.GetType(), name);
 				if (m != null && mb.started && mb.enabledFlag && Live(mb))

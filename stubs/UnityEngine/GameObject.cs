@@ -121,24 +121,12 @@ namespace UnityEngine
 		public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
 		public Collider2D collider2D => GetComponent<Collider2D>();
 
-		// Searches active objects of the loaded scenes only. A name with '/' is a path from an object to its children.
+		// Searches active objects of the loaded scenes only.
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Trim('/').Split('/');
 			foreach (GameObject go in Engine.ActiveObjects())
-			{
-				if (go.name != parts[0])
-					continue;
-				Transform t = go.transform;
-				for (int i = 1; i < parts.Length && t != null; i++)
-				{
-					t = t.Find(parts[i]);
-					if (t != null && !t.gameObject.activeSelfFlag)
-						t = null;
-				}
-				if (t != null)
-					return t.gameObject;
-			}
+				if (go.name == name)
+					return go;
 			return null;
 		}
 

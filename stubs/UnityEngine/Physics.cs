@@ -133,9 +133,8 @@ namespace UnityEngine
 
 			static Vector3 LossyScale(Transform t)
 			{
-				float x = 1f, y = 1f, z = 1f;
-				for (Transform p = t; p != null; p = p.parent) { Vector3 s = p.localScale; x *= s.x; y *= s.y; z *= s.z; }
-				return new Vector3(System.MathF.Abs(x), System.MathF.Abs(y), System.MathF.Abs(z));
+				Vector3 s = t.lossyScale;
+				return new Vector3(System.MathF.Abs(s.x), System.MathF.Abs(s.y), System.MathF.Abs(s.z));
 			}
 
 			public static Shape Box(Transform t, Vector3 center, Vector3 size)
@@ -163,8 +162,6 @@ namespace UnityEngine
 			}
 
 			public void Translate(Vector3 d) { c = c + d; a = a + d; b = b + d; }
-
-			public float Extent { get { return box ? h.magnitude : (b - a).magnitude * 0.5f + r; } }
 		}
 
 		static Vector3 ClosestOnSegment(Vector3 a, Vector3 b, Vector3 p)

@@ -96,24 +96,13 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 
-		// Direct children, inactive ones included; a path "a/b" goes down one level per name.
+		// Direct children, inactive ones included.
 		public Transform Find(string name)
 		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				Transform next = null;
-				foreach (Transform c in t.children)
-					if (c.name == part)
-					{
-						next = c;
-						break;
-					}
-				if (next == null)
-					return null;
-				t = next;
-			}
-			return t;
+			foreach (Transform c in children)
+				if (c.name == name)
+					return c;
+			return null;
 		}
 
 		public Transform FindChild(string name) => Find(name);
