@@ -154,7 +154,7 @@ static class UiScene
 		GameObject player = SceneKit.Node("player", model);
 		UiKit.Skinned(SceneKit.Node("body", player), "mnb_pl_suit", "mnb_pl_skin", "mnb_pl_shoes");
 		for (int i = 1; i <= 3; i++)
-			UiKit.Skinned(SceneKit.Node("head" + i, player), "mnb_pl_skin_head");
+			UiKit.Skinned(SceneKit.Node("head" + i, player), "mnb_pl_face", "mnb_pl_skin_head");  // face first, as on the shooter
 		GameObject spine = SceneKit.Node("Bip01 Spine", SceneKit.Node("Bip01 Pelvis", SceneKit.Node("Bip01", player)));
 		Chain(spine, "Bip01 L Thigh", "Bip01 L Calf", "Bip01 L Foot", "molla_L");
 		Chain(spine, "Bip01 R Thigh", "Bip01 R Calf", "Bip01 R Foot", "molla_R");
