@@ -37,10 +37,7 @@ public class GameTests
 	// Runs frames until the game is in that state (at most 12 s); returns the screen.
 	static string Until(GameManager.GameStates state)
 	{
-		for (int i = 0; i < 240 && Game.GameState != state; i++)
-			Host.Do("wait 0.05");
-		Assert.Equal(state, Game.GameState);
-		return Host.Screen();
+		return TestHost.Until(() => Game.GameState == state, 12f);
 	}
 
 	// Aims into the hoop (or missBy metres short), shoots, and returns the screen once the shot is decided.

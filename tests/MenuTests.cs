@@ -5,19 +5,6 @@ using Xunit;
 // The menu jobs, typed as a person would: boot, click, wait, then read the screen, the log and the save.
 public class MenuTests
 {
-	// A save folder holding the progress of an earlier run (Play already pressed once), plus `more`.
-	static string Progress(System.Action more = null)
-	{
-		string dir = TestHost.NewSaveDir();
-		TestHost.FreshStatics();
-		Host.Start("", dir);
-		PlayerData.firstPlay = false;
-		if (more != null)
-			more();
-		PlayerData.Save();
-		return dir;
-	}
-
 	static string T(string symbol) { return Manager<LocalizationsManager>.Get().GetString(symbol); }
 
 	static string Line(string screen, string name) { return ScreenText.Line(screen, name); }
@@ -140,7 +127,7 @@ public class MenuTests
 	[Fact]
 	public void ArrowsWrapAndLockedCharacterDisablesModes()
 	{
-		TestHost.Boot("", Progress(PlayerData.UnlockPro));
+		TestHost.Boot("", TestHost.Progress(PlayerData.UnlockPro));
 		string page = Line(TestHost.Do("click ButtonPlay"), "StartPage");
 		Assert.Contains("TfPlayerName: " + T("{character_name_1}") + ", TfUnlockText: " + T("{unlock_character_look_0}"), page);
 		Assert.DoesNotContain("(Lock_Player)", page);
@@ -161,7 +148,7 @@ public class MenuTests
 	[Fact]
 	public void ModesShowLocksUntilUnlockedAndStartTheirLevel()
 	{
-		TestHost.Boot("", Progress(() => { PlayerData.UnlockPro(); PlayerData.UnlockTimeAttack(); }));
+		TestHost.Boot("", TestHost.Progress(() => { PlayerData.UnlockPro(); PlayerData.UnlockTimeAttack(); }));
 		string page = Line(TestHost.Do("click ButtonPlay"), "StartPage");
 		Assert.Contains("[ButtonPro] Pro", page);
 		Assert.Contains("[ButtonTimeAttack] Time Attack", page);
@@ -180,7 +167,7 @@ public class MenuTests
 	{
 		using (TestLog log = new TestLog())
 		{
-			TestHost.Boot("", Progress());
+			TestHost.Boot("", TestHost.Progress());
 			string screen = TestHost.Do("click HelpButton");
 			Assert.Contains("TextField_MoveTheMouse: " + T("{help_trajectory}"), Line(screen, "HelpPage"));
 			Assert.Contains("[ButtonBack] " + T("{back}"), Line(screen, "HelpPage"));
@@ -208,7 +195,7 @@ public class MenuTests
 	{
 		using (TestLog log = new TestLog())
 		{
-			TestHost.Boot("", Progress());
+			TestHost.Boot("", TestHost.Progress());
 			NorronorAPIManager portal = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<NorronorAPIManager>();
 			portal.SaveHighscore(120, 5, "TIME ATTACK");
 			portal.SaveHighscore(300, 5, "TIME ATTACK");

@@ -19,14 +19,12 @@ public class ModeTests
 	// A save of an earlier run (Play pressed, reminder seen) with `unlock` done, then booted.
 	static string Boot(System.Action unlock = null)
 	{
-		string dir = TestHost.NewSaveDir();
-		TestHost.FreshStatics();
-		Host.Start("", dir);
-		PlayerData.firstPlay = false;
-		PlayerData.SetFirstTutorialShown();
-		if (unlock != null)
-			unlock();
-		PlayerData.Save();
+		string dir = TestHost.Progress(() =>
+		{
+			PlayerData.SetFirstTutorialShown();
+			if (unlock != null)
+				unlock();
+		});
 		TestHost.Boot("", dir);
 		return dir;
 	}
@@ -46,22 +44,13 @@ public class ModeTests
 		return sb.Append("</GameType></Stages>").ToString();
 	}
 
-	// Runs frames until `done` holds (at most `seconds`) and returns the screen.
-	static string Until(System.Func<bool> done, float seconds = 30f)
-	{
-		for (int i = 0; i < seconds * 60 && !done(); i++)
-			Host.Do("wait 0.016");
-		Assert.True(done(), "timed out at: " + Host.Screen());
-		return Host.Screen();
-	}
-
 	static bool Aiming() { return Game.GameState == GameManager.GameStates.Aiming; }
 
 	// The next shot: waits for the aim and the camera's slide, aims at the hoop (or `missBy` short of it) and
 	// presses; `inFlight` runs once the ball is on its way. Returns the clock's biggest one-frame rise meanwhile.
 	static float Shoot(float missBy = 0f, System.Action inFlight = null)
 	{
-		Until(Aiming);
+		TestHost.Until(Aiming);
 		TestHost.Do("wait 1");
 		TestHost.AimAtBasket(missBy);
 		TestHost.Do("press");
@@ -109,7 +98,7 @@ public class ModeTests
 			// Each basket adds 5.5 s (the flyer says +5); the two stages (4 and 7 from the hoop) come round again.
 			while (Game.Score < 2000 || Game.GetSession() <= 5)
 			{
-				Until(Aiming);
+				TestHost.Until(Aiming);
 				bool super = Game.SuperShot;
 				if (!super)
 					Assert.Equal(Game.GetSession() % 2 == 1 ? 4f : 7f, Distance(), 1);
@@ -124,7 +113,7 @@ public class ModeTests
 			}
 
 			// A basket as the clock runs out clears a timeout already declared, and play goes on.
-			for (Until(Aiming); Game.SuperShot; Until(Aiming))
+			for (TestHost.Until(Aiming); Game.SuperShot; TestHost.Until(Aiming))
 				Shoot();
 			int session = Game.GetSession();
 			Shoot(0f, () =>
@@ -134,7 +123,7 @@ public class ModeTests
 					.SetValue(Game, GameManager.GameOverTypes.Timeout);
 			});
 			Assert.Equal(GameManager.GameOverTypes.None, Game.GameOverType);
-			Until(Aiming);
+			TestHost.Until(Aiming);
 			Assert.Equal(session + 1, Game.GetSession());
 
 			// Under 11 s the time is red and `seconds` ticks once a whole second; then time is up.
@@ -143,20 +132,20 @@ public class ModeTests
 			float from = Game.GameplayTime;
 			TestHost.Do("wait 2");
 			Assert.Equal((int)from - (int)Game.GameplayTime, Count(log.Text, "[audio] play seconds") - ticks);
-			screen = Until(() => Game.GameOverType == GameManager.GameOverTypes.Finished);
+			screen = TestHost.Until(() => Game.GameOverType == GameManager.GameOverTypes.Finished);
 			Assert.Contains("FlyerText(Clone): textFieldStroke: " + T("{flyer_time_up}"), screen);
 
 			// The final super shot, then the rewards: no time-saved lines; True Hell and character 4 unlocked.
-			Until(() => Cam == CameraManager.CamStates.finalSuperShot);
+			TestHost.Until(() => Cam == CameraManager.CamStates.finalSuperShot);
 			Shoot(2f);
-			screen = Until(() => Manager<UIManager2>.Get().IsPopupInStack("PopupUnlocked"));
+			screen = TestHost.Until(() => Manager<UIManager2>.Get().IsPopupInStack("PopupUnlocked"));
 			Assert.Contains("| page RewardPage |", screen);
 			Assert.DoesNotContain("tfTimeSaved", screen);
 			Assert.Contains("PopupUnlocked: TextFieldBoth: " + T("{unlocked_truehell}"), screen);
 			Assert.True(PlayerData.TrueHellUnlocked() && PlayerData.PlayerUnlocked(4));
 
 			// The Time Attack tutorial showed once: the next game asks for Space only.
-			Until(() => GameObject.Find("btContinue") != null, 15);
+			TestHost.Until(() => GameObject.Find("btContinue") != null, 15);
 			screen = TestHost.Do("click btContinue", "wait 6", "click ButtonTimeAttack", "wait 6");
 			Assert.DoesNotContain(T("{tutorial_timeattack}"), screen);
 			Assert.Contains("TextField_ToContinue: " + T("{spacebar_continue}"), screen);
@@ -184,7 +173,7 @@ public class ModeTests
 			// and it stands still until the next aim.
 			while (Game.GetSession() <= 10)
 			{
-				Until(Aiming);
+				TestHost.Until(Aiming);
 				float aiming = Game.GameplayTime;
 				TestHost.Do("wait 0.5");
 				Assert.True(Game.GameplayTime < aiming || Game.SuperShot || Game.GetSession() == 1);
@@ -200,11 +189,11 @@ public class ModeTests
 			}
 
 			// Time up ends the game: the final super shot, then the rewards without target or time saved.
-			screen = Until(() => Game.GameOverType == GameManager.GameOverTypes.Finished);
+			screen = TestHost.Until(() => Game.GameOverType == GameManager.GameOverTypes.Finished);
 			Assert.Contains(T("{flyer_time_up}"), screen);
-			Until(() => Cam == CameraManager.CamStates.finalSuperShot);
+			TestHost.Until(() => Cam == CameraManager.CamStates.finalSuperShot);
 			Shoot(2f);
-			screen = Until(() => Manager<UIManager2>.Get().IsPopupInStack("PopupUnlocked"));
+			screen = TestHost.Until(() => Manager<UIManager2>.Get().IsPopupInStack("PopupUnlocked"));
 			Assert.Contains("| page RewardPage |", screen);
 			Assert.Null(GameObject.Find("tfTargetScore"));
 			Assert.DoesNotContain("tfTimeSaved", screen);
@@ -225,7 +214,7 @@ public class ModeTests
 			TestHost.Do("click ButtonPlay", "click ButtonBeginner", "wait 6", "key Space");
 			for (int i = 0; i < 3; i++)
 				Shoot();
-			Assert.StartsWith("court: PlayerBasketRotation ", Line(Until(() => Aiming() && Game.GetSession() == 4), "court"));
+			Assert.StartsWith("court: PlayerBasketRotation ", Line(TestHost.Until(() => Aiming() && Game.GetSession() == 4), "court"));
 			Shoot();
 			AudioSource music = null;
 			foreach (AudioSource source in GameAudioManager.Instance.GetComponentsInChildren<AudioSource>())
@@ -237,21 +226,21 @@ public class ModeTests
 
 			// Not on the last stage: the bonus shot's flyer, music off, `last_chance`, intro camera and film bars;
 			// the opponent is gone.
-			string screen = Until(() => Cam == CameraManager.CamStates.finalSuperShotIntro);
+			string screen = TestHost.Until(() => Cam == CameraManager.CamStates.finalSuperShotIntro);
 			Assert.Contains("FlyerLastShot(Clone): textField: " + T("{flyer_bonus_shot}"), screen);
 			Assert.Equal("court: film bars", Line(screen, "court"));
 			Assert.False(music.isPlaying);
 			Assert.Contains("[audio] play last_chance", log.Text);
 
 			// The super-shot stage: 20 straight in front of the hoop, no bonus, the clock held; slow motion in flight.
-			Until(Aiming);
+			TestHost.Until(Aiming);
 			Assert.Equal(0f, Game.PlayerPosition.x, 2);
 			Assert.Equal(20f, Distance(), 1);
 			Assert.False(Game.gameHUD.bonus.activeSelf);
 			float time = Game.GameplayTime;
 			Shoot(2f, () =>
 			{
-				screen = Until(() => TimeManager.Instance.MasterSource.TimeMultiplier == 0.35f, 3);
+				screen = TestHost.Until(() => TimeManager.Instance.MasterSource.TimeMultiplier == 0.35f, 3);
 				Assert.Contains("camera followSuperShot", screen);
 				Assert.Contains("slow motion x0.35", screen);
 				Assert.Equal(0.02f * 0.35f, Time.fixedDeltaTime, 5);
@@ -260,12 +249,12 @@ public class ModeTests
 			Assert.Equal(combo, Game.ComboCounter);
 
 			// Missed, play goes on: the halftime it held back, then stage 5 and four more baskets to the last stage.
-			Until(() => Cam == CameraManager.CamStates.halfTime);
-			Until(Aiming);
+			TestHost.Until(() => Cam == CameraManager.CamStates.halfTime);
+			TestHost.Until(Aiming);
 			Assert.Equal(5, Game.GetSession());
 			for (int i = 0; i < 4; i++)
 				Shoot();
-			screen = Until(() => Cam == CameraManager.CamStates.finalSuperShotIntro);
+			screen = TestHost.Until(() => Cam == CameraManager.CamStates.finalSuperShotIntro);
 			Assert.Equal(GameManager.GameOverTypes.Finished, Game.GameOverType);
 			Assert.Contains("FlyerLastShot(Clone): textField: " + T("{flyer_last_shot}"), screen);
 
@@ -275,7 +264,7 @@ public class ModeTests
 			Assert.Contains(Game.Score - score, new[] { 150, 300 });
 			Assert.Equal(combo, Game.ComboCounter);
 			Assert.Contains("[audio] play fireworks", log.Text);
-			Until(() => Manager<UIManager2>.Get().ActivePageName == "RewardPage");
+			TestHost.Until(() => Manager<UIManager2>.Get().ActivePageName == "RewardPage");
 			log.Clean();
 		}
 	}
@@ -297,13 +286,13 @@ public class ModeTests
 
 			// Stage 1: the hanger pulls the hoop down; a shot ending under it brings (by chance) the obstacle camera,
 			// the hanger celebrates, the shooter is out of the picture and the clock and the next shot wait for it.
-			Assert.Matches("^court: PlayerBasketUpDown \\w+$", Line(Until(Aiming), "court"));
+			Assert.Matches("^court: PlayerBasketUpDown \\w+$", Line(TestHost.Until(Aiming), "court"));
 			for (int tries = 0; Cam != CameraManager.CamStates.obstacle; tries++)
 			{
 				Assert.True(tries < 4, "no obstacle camera");
-				Until(() => hoop.localPosition.y < 1f);
+				TestHost.Until(() => hoop.localPosition.y < 1f);
 				Shoot(1.5f);
-				Until(() => Cam == CameraManager.CamStates.obstacle || hanger.IsPlaying("AttachToBasketStay"));
+				TestHost.Until(() => Cam == CameraManager.CamStates.obstacle || hanger.IsPlaying("AttachToBasketStay"));
 			}
 			Assert.Contains("[audio] play lower_basket", log.Text);
 			Assert.Contains("court: PlayerBasketUpDown OpponentHappy", Host.Screen());
@@ -312,32 +301,32 @@ public class ModeTests
 			TestHost.Do("wait 2");
 			Assert.Equal(CameraManager.CamStates.obstacle, Cam);
 			Assert.Equal(time, Game.GameplayTime);
-			Until(() => Cam == CameraManager.CamStates.cameraTest && Aiming(), 1);
+			TestHost.Until(() => Cam == CameraManager.CamStates.cameraTest && Aiming(), 1);
 			Assert.True(shooter.activeSelf);
-			Until(() => hoop.localPosition.y < 1f);
-			Until(() => hoop.localPosition.y > 1.9f);
+			TestHost.Until(() => hoop.localPosition.y < 1f);
+			TestHost.Until(() => hoop.localPosition.y > 1.9f);
 			Shoot();
 
 			// Stage 2: the jumper alone, springing up between shooter and hoop.
-			Assert.Equal("court: PlayerJumping JumpingStay", Line(Until(() => Aiming() && Game.GetSession() == 2), "court"));
-			Until(() => jumper.transform.position.y > 1f);
+			Assert.Equal("court: PlayerJumping JumpingStay", Line(TestHost.Until(() => Aiming() && Game.GetSession() == 2), "court"));
+			TestHost.Until(() => jumper.transform.position.y > 1f);
 			Assert.Contains("[audio] play big_spring", log.Text);
-			Until(() => jumper.transform.position.y == 0f);
+			TestHost.Until(() => jumper.transform.position.y == 0f);
 			Shoot();
 
 			// Stage 3: the sitter alone, turning the basket round and back; it is gone at halftime.
-			Assert.Equal("court: PlayerBasketRotation RotatingBasketStay", Line(Until(() => Aiming() && Game.GetSession() == 3), "court"));
-			Until(() => Mathf.Abs(basket.rotation.eulerAngles.y - 90f) > 90f);
+			Assert.Equal("court: PlayerBasketRotation RotatingBasketStay", Line(TestHost.Until(() => Aiming() && Game.GetSession() == 3), "court"));
+			TestHost.Until(() => Mathf.Abs(basket.rotation.eulerAngles.y - 90f) > 90f);
 			Assert.Contains("[audio] play turn_basket01", log.Text);
-			Until(() => Mathf.Abs(basket.rotation.eulerAngles.y - 90f) < 0.1f);
+			TestHost.Until(() => Mathf.Abs(basket.rotation.eulerAngles.y - 90f) < 0.1f);
 			Assert.Contains("[audio] play turn_basket02", log.Text);
 			Shoot();
-			Assert.Null(Line(Until(() => Cam == CameraManager.CamStates.halfTime), "court"));
+			Assert.Null(Line(TestHost.Until(() => Cam == CameraManager.CamStates.halfTime), "court"));
 
 			// Stage 4: the jumper shows again and is gone when the time is up.
-			Assert.StartsWith("court: PlayerJumping ", Line(Until(() => Aiming() && Game.GetSession() == 4), "court"));
+			Assert.StartsWith("court: PlayerJumping ", Line(TestHost.Until(() => Aiming() && Game.GetSession() == 4), "court"));
 			Game.GameplayTime = 0.05f;
-			Assert.Null(Line(Until(() => Cam == CameraManager.CamStates.happy), "court"));
+			Assert.Null(Line(TestHost.Until(() => Cam == CameraManager.CamStates.happy), "court"));
 			log.Clean();
 		}
 	}

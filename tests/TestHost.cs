@@ -54,6 +54,28 @@ static class TestHost
 		return Host.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", mouse.x, mouse.y));
 	}
 
+	// A save folder holding the progress of an earlier run (Play already pressed once), plus `more`.
+	public static string Progress(System.Action more = null)
+	{
+		string dir = NewSaveDir();
+		FreshStatics();
+		Host.Start("", dir);
+		PlayerData.firstPlay = false;
+		if (more != null)
+			more();
+		PlayerData.Save();
+		return dir;
+	}
+
+	// Runs frames until `done` holds (at most `seconds`) and returns the screen.
+	public static string Until(System.Func<bool> done, float seconds = 30f)
+	{
+		for (int i = 0; i < seconds * 60 && !done(); i++)
+			Host.Do("wait 0.016");
+		Assert.True(done(), "timed out at: " + Host.Screen());
+		return Host.Screen();
+	}
+
 	public static string Do(params string[] commands)
 	{
 		string screen = null;
