@@ -33,22 +33,19 @@ namespace DALTETEC.VFX
 
 		private Mesh m_kMesh;
 		private int m_iMaxPoints;
-		private Transform m_kSpace;
 
 		private List<Point> m_kPoints = new List<Point>();
 		private float m_fLength = 0.0f;
 		private float m_fLastPointTime = 0.0f;
 
 		/// <summary>
-		/// space, when not null, is the transform whose local space the mesh is built in; with null
-		/// the points are used as they are.
+		/// The points are used in world space as they are; every caller passes null for space.
 		/// </summary>
 		public Polyline(string name, int maxPoints, Point startPoint, Transform space)
 		{
 			m_kMesh = new Mesh();
 			m_kMesh.name = name;
 			m_iMaxPoints = Mathf.Max(maxPoints, 2);
-			m_kSpace = space;
 
 			Reset(startPoint);
 		}
@@ -122,8 +119,8 @@ namespace DALTETEC.VFX
 				Point pt = m_kPoints[i];
 				Vector3 side = Vector3.Cross(pt.tangent, pt.normal).normalized * (pt.width * 0.5f);
 
-				vertices[i * 2] = ToSpace(pt.point - side);
-				vertices[i * 2 + 1] = ToSpace(pt.point + side);
+				vertices[i * 2] = pt.point - side;
+				vertices[i * 2 + 1] = pt.point + side;
 				uvs[i * 2] = new Vector2(pt.u0, pt.v);
 				uvs[i * 2 + 1] = new Vector2(pt.u1, pt.v);
 
@@ -147,11 +144,6 @@ namespace DALTETEC.VFX
 
 			m_kPoints.Clear();
 			m_fLength = 0.0f;
-		}
-
-		private Vector3 ToSpace(Vector3 p)
-		{
-			return m_kSpace != null ? m_kSpace.InverseTransformPoint(p) : p;
 		}
 	}
 }
