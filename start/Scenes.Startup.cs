@@ -39,11 +39,11 @@ static class StartupScene
 
 		GameManager game = go.AddComponent<GameManager>();
 		game.StageInfoXML = Xml("stages");
-		game.SplashScreen = Prefab("SplashScreen", false);
-		game.basketFireFx = Prefab("FxBasketFire", false);
-		game.basketExplosionFx = Prefab("FxBasketExplosion", true);
-		game.fireworksFx = Prefab("FxFireworks", true);
-		game.basketFx = Prefab("FxBasket", true);
+		game.SplashScreen = Splash();
+		game.basketFireFx = Fx("FxBasketFire", false);
+		game.basketExplosionFx = Fx("FxBasketExplosion", true);
+		game.fireworksFx = Fx("FxFireworks", true);
+		game.basketFx = Fx("FxBasket", true);
 		game.enableTime = true;
 		game.FlashesSpeed = GameManager.StadiumFlashesSpeed.NORMAL;
 		game.FlashesCategory = GameManager.StadiumFlashesCategory.ALL_STADIUM;
@@ -62,19 +62,22 @@ static class StartupScene
 		return asset;
 	}
 
-	// A blank prefab: the splash is a plain quad; the effects carry the ParticleSystem the code plays.
-	static GameObject Prefab(string name, bool fx)
+	// The splash prefab: a blank quad.
+	static GameObject Splash()
+	{
+		GameObject root = Engine.CreatePrefab("SplashScreen");
+		GameObject quad = SceneKit.Node("SplashQuad", root);
+		quad.AddComponent<MeshFilter>().mesh = UiKit.Mesh("splash_quad");
+		quad.AddComponent<MeshRenderer>().material = UiKit.Material("splash");
+		return root;
+	}
+
+	// An effect prefab: the ParticleSystem the code plays, destroying itself when done if autoDestruct.
+	static GameObject Fx(string name, bool autoDestruct)
 	{
 		GameObject root = Engine.CreatePrefab(name);
-		if (name == "SplashScreen")
-		{
-			GameObject quad = SceneKit.Node("SplashQuad", root);
-			quad.AddComponent<MeshFilter>().mesh = UiKit.Mesh("splash_quad");
-			quad.AddComponent<MeshRenderer>().material = UiKit.Material("splash");
-			return root;
-		}
 		root.AddComponent<ParticleSystem>();
-		if (fx)
+		if (autoDestruct)
 			root.AddComponent<CFX_AutoDestructShuriken>();
 		return root;
 	}
