@@ -1645,6 +1645,7 @@ public class GameManager : Manager<GameManager>
 		if (name.Equals("startup"))
         {
 			uiManager.GoToPage("StartPage");
+			OnStartPageStarted_Managers();
 			LevelRoot.Instance.BroadcastMessage("OnStartPageStarted", firstTimeInStartPage, SendMessageOptions.DontRequireReceiver);
 		}
 		else

@@ -415,6 +415,12 @@ public class GameTests
 			screen = TestHost.Do("click NavBarInGame/ExitButton", "click ConfirmButton", "wait 6");
 			Assert.StartsWith("== level startup | page StartPage | popups -", screen);
 			Assert.Contains("[HighscoresButton]", Line(screen, "NavBarInGame"));
+
+			// Back on the start page, losing focus pauses the music and regaining it resumes it, as on first boot.
+			TestHost.Do("blur");
+			Assert.DoesNotContain(GameAudioManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
+			TestHost.Do("focus");
+			Assert.Contains(GameAudioManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
 			log.Clean();
 		}
 	}
