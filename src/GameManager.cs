@@ -630,6 +630,7 @@ public class GameManager : Manager<GameManager>
 		superShotDone = false;
 		superShotFinal = false;
 		consecutiveShots = 0;
+		hurryupTimeCounter = -1;
 		
 		basketAnimated.SetActive(false);
 		basketBackBoard.SetActive(true);

@@ -149,6 +149,12 @@ public class ModeTests
 			screen = TestHost.Do("click btContinue", "wait 6", "click ButtonTimeAttack", "wait 6");
 			Assert.DoesNotContain(T("{tutorial_timeattack}"), screen);
 			Assert.Contains("TextField_ToContinue: " + T("{spacebar_continue}"), screen);
+
+			// Left to run out, that game too ticks its last ten seconds.
+			int before = Count(log.Text, "[audio] play seconds");
+			TestHost.Do("key Space");
+			TestHost.Until(() => Game.GameOverType == GameManager.GameOverTypes.Finished, 40);
+			Assert.Equal(10, Count(log.Text, "[audio] play seconds") - before);
 			log.Clean();
 		}
 	}
