@@ -696,6 +696,7 @@ public class GameManager : Manager<GameManager>
 	
 	private void NewShot(bool repeat) {
 		Debug.Log("****************** NEW SHOT" + repeat + " currentSessionShot " + currentSessionShot);
+		repeatShot = repeat;
 		
 		basketBackBoard.SetActive(true);
 		basketAnimated.SetActive(false);

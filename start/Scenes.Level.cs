@@ -167,7 +167,7 @@ static class LevelScenes
 		PlayerBasketRotationAnimation rot = sitter.AddComponent<PlayerBasketRotationAnimation>();
 		Opponent(sitter, 0);
 		model = Rig(sitter, "mnb_opponent_rotation", new Vector3(0.3f, 1f, 0.3f),
-			"RotatingBasketStay", 1f, "RotatingBasket", 2f, "RotatingBasketEnd", 2f, "OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
+			"RotatingBasketStay", 1f, "RotatingBasket", 2f, "RotatingBasketEnd", 0.8f, "OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
 		rot.player = model;
 		rot.playerGfx = Capsule(model);
 		rot.basketAnim = basketRoot;
@@ -178,7 +178,7 @@ static class LevelScenes
 		PlayerBasketUpDownAnimation upDown = hanger.AddComponent<PlayerBasketUpDownAnimation>();
 		Opponent(hanger, 1);
 		model = Rig(hanger, "mnb_opponent_updown", new Vector3(0.3f, 1f, 0.3f),
-			"AttachToBasketStay", 1f, "AttachToBasketPrepare", 1f, "AttachToBasket", 2f, "AttachToBasketLoop", 1f, "AttachToBasketEnd", 1.5f,
+			"AttachToBasketStay", 1f, "AttachToBasketPrepare", 1f, "AttachToBasket", 2f, "AttachToBasketLoop", 1f, "AttachToBasketEnd", 0.8f,
 			"OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
 		upDown.player = model;
 		upDown.playerGfx = Capsule(model);

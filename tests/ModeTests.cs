@@ -78,6 +78,13 @@ public class ModeTests
 		return (log.Length - log.Replace(text, "").Length) / text.Length;
 	}
 
+	// Counts the stopped shots that the opponents report to the level root.
+	class Probe : MonoBehaviour
+	{
+		public int obstacles;
+		void OnObstacle(GameObject opponent) { obstacles++; }
+	}
+
 	static string Saved(string dir) { return File.ReadAllText(Path.Combine(dir, "playerprefs.txt")); }
 
 	[Fact]
@@ -281,7 +288,7 @@ public class ModeTests
 		using (TestLog log = new TestLog())
 		{
 			Boot();
-			Game.StageInfoXMLText = Stages("EASY", "50 90 -1 0.5;3 -1", "50 90 0.5;30 -1 -1", "50 90 -1 -1 0.5;30",
+			Game.StageInfoXMLText = Stages("EASY", "50;80 60;120 -1 0.5;3 -1", "50 90 0.5;30 -1 -1", "50 90 -1 -1 0.5;30",
 				"50 90 60 -1 -1", "50 90 -1 -1 -1", "50 90 -1 -1 -1");
 			TestHost.Do("click ButtonPlay", "click ButtonBeginner", "wait 6", "key Space");
 			Transform hoop = GameObject.FindGameObjectWithTag("BasketUpDownRoot").transform;
@@ -290,15 +297,19 @@ public class ModeTests
 			Animation hanger = Object.FindObjectOfType<PlayerBasketUpDownAnimation>().player.animation;
 			GameObject shooter = Object.FindObjectOfType<PlayersManager>().playerGo;
 
-			// Stage 1: the hanger pulls the hoop down; a shot ending under it brings (by chance) the obstacle camera,
-			// the hanger celebrates, the shooter is out of the picture and the clock and the next shot wait for it.
+			// Stage 1: the hanger pulls the hoop down; each shot it stops is reported and brings (by chance) the obstacle
+			// camera, the hanger celebrates, the shooter is out of the picture and the clock and the next shot wait for it.
 			Assert.Matches("^court: PlayerBasketUpDown \\w+$", Line(TestHost.Until(Aiming), "court"));
+			Probe probe = LevelRoot.Instance.gameObject.AddComponent<Probe>();
+			Vector3 spot = Vector3.zero;
 			for (int tries = 0; Cam != CameraManager.CamStates.obstacle; tries++)
 			{
 				Assert.True(tries < 4, "no obstacle camera");
 				TestHost.Until(() => hoop.localPosition.y < 1f);
+				spot = Game.PlayerPosition;
 				Shoot(1.5f);
 				TestHost.Until(() => Cam == CameraManager.CamStates.obstacle || hanger.IsPlaying("AttachToBasketStay"));
+				Assert.Equal(tries + 1, probe.obstacles);
 			}
 			Assert.Contains("[audio] play lower_basket", log.Text);
 			Assert.Contains("court: PlayerBasketUpDown OpponentHappy", Host.Screen());
@@ -309,6 +320,8 @@ public class ModeTests
 			Assert.Equal(time, Game.GameplayTime);
 			TestHost.Until(() => Cam == CameraManager.CamStates.cameraTest && Aiming(), 1);
 			Assert.True(shooter.activeSelf);
+			Assert.Equal(spot, Game.PlayerPosition);  // the stopped shot is repeated from its spot
+			Assert.Equal(1, Game.GetSession());
 			TestHost.Until(() => hoop.localPosition.y < 1f);
 			TestHost.Until(() => hoop.localPosition.y > 1.9f);
 			Shoot();
