@@ -148,8 +148,8 @@ static class LevelScenes
 		pa.bounceClips = new[] { Sound("dribble0"), Sound("dribble1") };
 	}
 
-	// The three opponents, each with its rig and a capsule on the rig's "player" (the jumper's is the one
-	// Ball reports hits on). Their spots are set by their OnSetup.
+	// The three opponents, each with its rig; only the jumper has a capsule on the rig's "player", the body
+	// Ball reports hits on. Their spots are set by their OnSetup.
 	static void Opponents(GameObject root, GameObject basketRoot)
 	{
 		GameObject jumper = Node("PlayerJumping", root, new Vector3(0f, 0f, 8f));
@@ -169,7 +169,7 @@ static class LevelScenes
 		model = Rig(sitter, "mnb_opponent_rotation", new Vector3(0.3f, 1f, 0.3f),
 			"RotatingBasketStay", 1f, "RotatingBasket", 2f, "RotatingBasketEnd", 0.8f, "OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
 		rot.player = model;
-		rot.playerGfx = Capsule(model);
+		rot.playerGfx = model.transform.Find("player").gameObject;
 		rot.basketAnim = basketRoot;
 		rot.shadowTarget = Pelvis(model);
 		rot.playerShadow = Shadow(root, "RotationShadow");
@@ -181,7 +181,7 @@ static class LevelScenes
 			"AttachToBasketStay", 1f, "AttachToBasketPrepare", 1f, "AttachToBasket", 2f, "AttachToBasketLoop", 1f, "AttachToBasketEnd", 0.8f,
 			"OpponentHappy1", 2f, "OpponentHappy2", 2f, "OpponentHappy3", 2f);
 		upDown.player = model;
-		upDown.playerGfx = Capsule(model);
+		upDown.playerGfx = model.transform.Find("player").gameObject;
 		upDown.basketAnim = basketRoot.transform.Find("BasketUpDownRoot").gameObject;
 		upDown.shadowTarget = Pelvis(model);
 		upDown.playerShadow = Shadow(root, "UpDownShadow");

@@ -333,14 +333,27 @@ public class ModeTests
 			TestHost.Until(() => jumper.transform.position.y == 0f);
 			Shoot();
 
-			// Stage 3: the sitter alone, turning the basket round and back; it is gone at halftime.
+			// Stage 3: the sitter alone, turning the basket round and back with a shot on its way that hits no body (only
+			// the jumper's stops a ball); the stopped shot is repeated until one scores, and the sitter is gone at halftime.
 			Assert.Equal("court: PlayerBasketRotation RotatingBasketStay", Line(TestHost.Until(() => Aiming() && Game.GetSession() == 3), "court"));
+			Animation sitter = Object.FindObjectOfType<PlayerBasketRotationAnimation>().player.animation;
+			TestHost.Until(() => sitter.IsPlaying("RotatingBasket"));
+			TestHost.AimAtBasket();
+			TestHost.Do("press");
 			TestHost.Until(() => Mathf.Abs(basket.rotation.eulerAngles.y - 90f) > 90f);
 			Assert.Contains("[audio] play turn_basket01", log.Text);
 			TestHost.Until(() => Mathf.Abs(basket.rotation.eulerAngles.y - 90f) < 0.1f);
 			Assert.Contains("[audio] play turn_basket02", log.Text);
-			Shoot();
-			Assert.Null(Line(TestHost.Until(() => Cam == CameraManager.CamStates.halfTime), "court"));
+			Assert.DoesNotContain("[audio] play interception", log.Text);
+			string screen = null;
+			for (int tries = 0; Cam != CameraManager.CamStates.halfTime; tries++)
+			{
+				Assert.True(tries < 4, "no halftime");
+				screen = TestHost.Until(() => Cam == CameraManager.CamStates.halfTime || Aiming());
+				if (Aiming())
+					Shoot();
+			}
+			Assert.Null(Line(screen, "court"));
 
 			// Stage 4: the jumper shows again and is gone when the time is up.
 			Assert.StartsWith("court: PlayerJumping ", Line(TestHost.Until(() => Aiming() && Game.GetSession() == 4), "court"));
