@@ -51,9 +51,16 @@ public class AudioManager : MonoBehaviour
 
 	// List with the sounds to stop after a while
 	private List<AudioSource> m_kDelayedSoundsList = null;
+	// Fade time of each sound in m_kDelayedSoundsList, at the same index
+	private List<float> m_kDelayedSoundsFadeTimes = null;
 
 	// Backup stuff for Return from Background normalization
 	private bool m_bSourcesPaused = false;
+	/// <summary>
+	/// Whether ResumeSources plays the music: set when a track is started or the music was playing
+	/// when the sources were paused, cleared by StopMusic.
+	/// </summary>
+	private bool m_bResumeMusic = false;
 	/// <summary>
 	/// Set by PlayMusicDelayed; Update starts the stored clip once the delay has passed.
 	/// StopAllSources clears it, cancelling a pending start.
@@ -83,11 +90,8 @@ public class AudioManager : MonoBehaviour
 		if(AudioEnabled == false)
 		{
 			Debug.LogWarning("[ WARNING ] : AudioManager::Initialize -> sound is disabled in the inspector");
-			return;
 		}
 
-        // This can never be true, because the return just above already left when AudioEnabled was
-        // false, so the saved preference is never read.
         if (AudioEnabled == false)
         {
             // Take Game Preference first
@@ -99,6 +103,7 @@ public class AudioManager : MonoBehaviour
 		
 		// Delayed sounds stack
 		m_kDelayedSoundsList = new List<AudioSource>();
+		m_kDelayedSoundsFadeTimes = new List<float>();
 		
 		// Audio Sources pool		
 		m_aSources = new AudioSource[AUDIO_SOURCES];
@@ -118,6 +123,9 @@ public class AudioManager : MonoBehaviour
 		m_pMusic = gameObject.AddComponent<AudioSource>();
 		m_pMusic.playOnAwake = false;
 		m_pMusic.loop = true;
+
+		// Audio that starts off counts as paused, so turning it on plays the music asked for meanwhile
+		m_bSourcesPaused = !AudioEnabled;
     }
 	
 	// Play Music
@@ -143,8 +151,11 @@ public class AudioManager : MonoBehaviour
 		// The clip is assigned even while audio is disabled, so a later ResumeSources plays this
 		// track.
 		m_pMusic.clip = GetSoundClip(strMusicName);
+		m_bResumeMusic = true;
 		if(AudioEnabled)
 		{
+			// A fade still running on the old track would stop this one.
+			m_bFadeMusic = false;
 			m_pMusic.volume = 1.0f;			
 			if (fDelay > 0.0f)
 			{
@@ -163,9 +174,10 @@ public class AudioManager : MonoBehaviour
 	// Stop Music
 	public virtual void StopMusic()
 	{
-		if(m_pMusic != null && AudioEnabled)
+		if(m_pMusic != null)
 		{
-			// Just stop
+			// Stopped also while audio is off, so ResumeSources does not play it again.
+			m_bResumeMusic = false;
 			m_pMusic.Stop();
 		}
 	}
@@ -285,9 +297,9 @@ public class AudioManager : MonoBehaviour
 		// Add the source to the delayed sounds list
 		if(pSource != null)
 		{
-			// Update lowers this source's volume each frame until it stops. fFadeTime is not used,
-			// so every such sound fades at the same fixed rate.
+			// Update lowers this source's volume from full to zero over fFadeTime seconds, then stops it.
 			m_kDelayedSoundsList.Add(pSource);
+			m_kDelayedSoundsFadeTimes.Add(fFadeTime);
 		}
     }
 	
@@ -451,6 +463,8 @@ public class AudioManager : MonoBehaviour
 		
 		// Stopping music and ambients
 		StopAmbientSounds();
+		m_kDelayedSoundsList.Clear();
+		m_kDelayedSoundsFadeTimes.Clear();
 		m_bMusicDelayed = false;
 		m_bFadeMusic = false;
 		m_pMusic.volume = 1.0f;
@@ -502,6 +516,7 @@ public class AudioManager : MonoBehaviour
 		}
 		
 		// Music
+		m_bResumeMusic = m_pMusic.isPlaying;
 		m_pMusic.Pause();		
 		
 		Debug.Log("Pause Sources");
@@ -558,8 +573,11 @@ public class AudioManager : MonoBehaviour
 			}
 		}
 		
-		// Music
-		m_pMusic.Play();		
+		// Music, unless it was stopped or never started
+		if(m_bResumeMusic)
+		{
+			m_pMusic.Play();
+		}
 		
 		Debug.Log("Resume Sources");
 	}
@@ -595,6 +613,7 @@ public class AudioManager : MonoBehaviour
 		if (m_bMusicDelayed == true && (TimeManager.Instance.MasterSource.TotalTime - m_fNextMusicStartTime >= m_fNextMusicDelay))
 		{
 			m_bMusicDelayed = false;
+			m_bFadeMusic = false;
 			m_pMusic.clip = m_pNextMusicClip;
 			m_pMusic.volume = 1.0f;
 			m_pMusic.Play();
@@ -617,17 +636,18 @@ public class AudioManager : MonoBehaviour
 				AudioSource source = (AudioSource)m_kDelayedSoundsList[i];
 				
 				// Applying fade out
-				source.volume -= 0.005f;
+				source.volume -= TimeManager.Instance.MasterSource.DeltaTime / m_kDelayedSoundsFadeTimes[i];
 				
 				// Fade out completed?
 				if(source.volume <= 0.0f)
 				{
 					// Stopping audio and removingit from the list
 					source.Stop();
-					// After RemoveAt, the next element moves into index i and is skipped this
-					// frame because i still increments. It is handled on the next frame.
+					// The next element moves into index i, so i is stepped back to handle it this frame.
 					m_kDelayedSoundsList.RemoveAt(i);
+					m_kDelayedSoundsFadeTimes.RemoveAt(i);
 					iDims--;
+					i--;
 				}
 			}
 		}

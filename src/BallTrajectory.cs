@@ -336,7 +336,7 @@ public class BallTrajectory : MonoBehaviour
         // Invalid input swaps the arrow for a cross and hides every dot.
         bool valid = IsValidInput;
         trajectoryCross.SetActive(!valid);
-        trajectoryArrow.SetActive(valid);
+        trajectoryArrow.SetActive(valid && pPolyline != polylineGhost);
 
         if (!valid)
         {

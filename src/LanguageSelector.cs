@@ -67,7 +67,7 @@ public class LanguageSelector : MonoBehaviour
                 if (prm.StartsWith("talbeza_lang") || prm.StartsWith("mc_lang"))//mc_lang mode!
                 {
                     string[] lang_prm = prm.Split('=');
-                    return WWW.UnEscapeURL(lang_prm[1]);
+                    return lang_prm.Length > 1 ? WWW.UnEscapeURL(lang_prm[1]) : "en";
                 }
             }
 

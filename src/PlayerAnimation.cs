@@ -253,9 +253,7 @@ public class PlayerAnimation : MonoBehaviour
 
         void OnShotExec(AnimationsFSM _pSelf, float _fTime)
         {
-            // This compares normalizedTime against the clip length in seconds, so the exit point
-            // scales with the clip's length rather than always coming at one full play.
-            if(m_pAnimation["Shoot"].normalizedTime >= m_pAnimation["Shoot"].length)
+            if(m_pAnimation["Shoot"].normalizedTime >= 1.0f)
             {
                 State = State.IDLE_NO_BALL;
             }

@@ -97,8 +97,9 @@ public class PopupUnlock : MonoBehaviour
 				pManager.Localization.TranslateText(TextFieldChar, "{unlocked_character}");
 			}
 		}
-		// The mode string is cleared after use, but m_bUnlockedMode stays true for later calls.
+		// The mode string and flag are cleared after use, so a reused popup starts afresh.
 		m_strUnlockedMode = string.Empty;
+		m_bUnlockedMode = false;
 	}
 	
 	void Update()

@@ -62,9 +62,10 @@ public class RallentyManager : MonoBehaviour
     
     protected void StartRallenty( float _rallentyTo, float _rallentyIntT )
     {
-        // Spans below epsilon apply the target at once and start no timer.
+        // Spans below epsilon apply the target at once and stop any running timer.
         if( _rallentyIntT < DALTETECMath.Epsilon )
         {
+            startRallentyTimer = -1;
             TimeManager.Instance.MasterSource.TimeMultiplier = _rallentyTo;
 
             Time.fixedDeltaTime = rallentyFixedDeltaTime * _rallentyTo;

@@ -75,8 +75,8 @@ public class XMLLoader
 	
 	
 	/// <summary>
-	/// Every child node must have each element named below; a missing one makes SelectSingleNode
-	/// return null and throws.
+	/// Every child node must have each element named below but the optional ObstacleFirstFrequency;
+	/// a missing one makes SelectSingleNode return null and throws.
 	/// </summary>
 	private static void FillList( GameManager.GameTypes eType, ref List<StageInfo> kList, XmlNodeList kInnerNodes, LevelsManager pLevelManager)
 	{
@@ -91,6 +91,8 @@ public class XMLLoader
             newStageInfo.ObstacleJumpingFrequency = ParseOptionalFloat(node.SelectSingleNode("ObstacleJumpingFrequency").InnerText);
             newStageInfo.ObstacleHeightFrequency = ParseOptionalFloat(node.SelectSingleNode("ObstacleHeightFrequency").InnerText);
             newStageInfo.ObstacleSitguyFrequency = ParseOptionalFloat(node.SelectSingleNode("ObstacleSitguyFrequency").InnerText);
+            XmlNode firstFrequency = node.SelectSingleNode("ObstacleFirstFrequency");
+            if (firstFrequency != null) newStageInfo.ObstacleFirstFrequency = ParseOptionalFloat(firstFrequency.InnerText);
             
             string stringBonusType = node.SelectSingleNode("BonusType").InnerText.Trim();
             string auxiliarString = string.Empty;

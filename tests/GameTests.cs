@@ -138,6 +138,23 @@ public class GameTests
 	}
 
 	[Fact]
+	public void ShooterReturnsToIdleWhenALongShootClipHasPlayedOnce()
+	{
+		using (TestLog log = new TestLog())
+		{
+			StartEasy();
+			PlayerAnimation shooter = Object.FindObjectOfType<PlayerAnimation>();
+			shooter.player.animation["Shoot"].clip.length = 1.5f;
+			TestHost.AimAtBasket();
+			TestHost.Do("press");
+			TestHost.Until(() => shooter.player.animation["Shoot"].time > 0f, 3f);
+			Assert.Contains("shooter: Shoot |", TestHost.Do("wait 1.4"));
+			Assert.Contains("shooter: IdleNoBall |", TestHost.Do("wait 0.2"));
+			log.Clean();
+		}
+	}
+
+	[Fact]
 	public void BasketsScorePerfectOrGreatTimesComboAndAMissRepeatsTheSpot()
 	{
 		using (TestLog log = new TestLog())

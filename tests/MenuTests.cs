@@ -245,6 +245,101 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void StoppedMusicStaysStoppedWhenSoundComesBackOn()
+	{
+		using (TestLog log = new TestLog())
+		{
+			TestHost.Boot();
+			GameAudioManager audio = GameAudioManager.Instance;
+			AudioSource music = System.Array.Find(audio.GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
+
+			audio.StopMusic();
+			TestHost.Do("click SoundOnButton", "click SoundOffButton");
+			Assert.False(music.isPlaying);
+
+			audio.PlayMusic("interface");
+			TestHost.Do("click SoundOnButton");
+			audio.StopMusic();
+			TestHost.Do("click SoundOffButton");
+			Assert.False(music.isPlaying);
+
+			// A track started while the sound is off plays once it is on.
+			TestHost.Do("click SoundOnButton");
+			audio.PlayMusic("interface");
+			TestHost.Do("click SoundOffButton");
+			Assert.True(music.isPlaying);
+			log.Clean();
+		}
+	}
+
+	[Fact]
+	public void FadesTakeTheirTimeAndEndWithStopOrANewTrack()
+	{
+		using (TestLog log = new TestLog())
+		{
+			TestHost.Boot();
+			GameAudioManager audio = GameAudioManager.Instance;
+			AudioSource[] sources = audio.GetComponentsInChildren<AudioSource>();
+			AudioSource music = System.Array.Find(sources, s => s.isPlaying);
+
+			audio.PlaySoundWithFade("perfect", 0.5f);
+			AudioSource fading = System.Array.Find(sources, s => s.isPlaying && s.clip.name == "perfect");
+			TestHost.Do("wait 0.25");
+			Assert.InRange(fading.volume, 0.45f, 0.55f);
+			TestHost.Do("wait 0.3");
+			Assert.False(fading.isPlaying);
+
+			// Stopping every source ends the fades, so a source taken again for a new sound keeps its volume.
+			audio.PlaySoundWithFade("perfect", 0.5f);
+			fading = System.Array.Find(sources, s => s.isPlaying && s.clip.name == "perfect");
+			audio.StopAllSources();
+			audio.PlaySound("perfect");
+			Assert.True(fading.isPlaying);
+			TestHost.Do("wait 0.25");
+			Assert.Equal(1f, fading.volume);
+
+			// A track started during a fade-out plays on at full volume.
+			audio.FadeOutMusic(1f);
+			TestHost.Do("wait 0.5");
+			audio.PlayMusic("interface");
+			TestHost.Do("wait 1");
+			Assert.True(music.isPlaying);
+			Assert.Equal(1f, music.volume);
+			log.Clean();
+		}
+	}
+
+	[Fact]
+	public void AudioOffAtStartTakesTheSavedChoiceAndCanBeTurnedOn()
+	{
+		using (TestLog log = new TestLog())
+		{
+			TestHost.Boot();
+			PlayerPrefs.SetInt("AudioEnabled", 0);
+			AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
+			audio.SOUNDS_PATH = "Sounds";
+			audio.AUDIO_SOURCES = 2;
+			audio.Initialize();
+			audio.PlayMusic("interface");
+			AudioSource music = System.Array.Find(audio.GetComponentsInChildren<AudioSource>(), s => s.loop);
+			Assert.False(music.isPlaying);
+
+			audio.ToggleAudio();
+			Assert.True(music.isPlaying);
+			audio.PlaySound("click");
+			Assert.Contains(audio.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "click");
+
+			PlayerPrefs.SetInt("AudioEnabled", 1);
+			AudioManager saved = new GameObject("SavedAudio").AddComponent<AudioManager>();
+			saved.SOUNDS_PATH = "Sounds";
+			saved.AUDIO_SOURCES = 2;
+			saved.Initialize();
+			Assert.True(saved.AudioEnabled);
+			log.Clean();
+		}
+	}
+
+	[Fact]
 	public void ProgressAndChosenCharacterSurviveRestart()
 	{
 		string dir = TestHost.NewSaveDir();

@@ -18,7 +18,7 @@ public class RulesTests
 	{
 		string xml = "<Stages>"
 			+ "<GameType id=\"EASY\">" + Stage("5;8", "NONE", "-1") + Stage("6", "TIME", "-1") + "</GameType>"
-			+ "<GameType id=\"PRO\">" + Stage("7", "TIME CURRENCY", "0.2;0.8") + "</GameType>"
+			+ "<GameType id=\"PRO\">" + Stage("7", "TIME CURRENCY", "0.2;0.8").Replace("</Stage>", "<ObstacleFirstFrequency>2;4</ObstacleFirstFrequency></Stage>") + "</GameType>"
 			+ "<GameType id=\"HELL\">" + Stage("7", "HELP_TRAIL", "0.5") + "</GameType>"
 			+ "<GameType id=\"TIME ATTACK\">" + Stage("9", "CURRENCY", "-1") + "</GameType>"
 			+ "<GameType id=\"TRUE HELL\">" + Stage("10", "TIME", "-1") + Stage("11", "TIME", "-1") + "</GameType>"
@@ -37,6 +37,7 @@ public class RulesTests
 		StageInfo pro = stages[(uint)GameManager.GameTypes.PRO][0];
 		Assert.Equal(new[] { GameManager.BonusTypes.TIME, GameManager.BonusTypes.HELP_TRAIL, GameManager.BonusTypes.CURRENCY }, pro.BonusType);
 		Assert.Equal(new[] { 0.2f, 0.8f }, pro.ObstacleHeightFrequency);
+		Assert.Equal(new[] { 2f, 4f }, pro.ObstacleFirstFrequency);
 		Assert.Equal(new[] { GameManager.BonusTypes.HELP_TRAIL }, stages[(uint)GameManager.GameTypes.HELL][0].BonusType);
 		Assert.Equal(new[] { GameManager.BonusTypes.CURRENCY }, stages[(uint)GameManager.GameTypes.TIME_ATTACK][0].BonusType);
 		Assert.Equal(11f, stages[(uint)GameManager.GameTypes.TRUE_HELL][1].PositionDistance[0]);
