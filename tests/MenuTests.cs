@@ -314,12 +314,18 @@ public class MenuTests
 	{
 		using (TestLog log = new TestLog())
 		{
+			// A manager that is off in the inspector, set up as GameAudioManager sets itself up.
+			System.Func<string, AudioManager> offInInspector = name =>
+			{
+				AudioManager manager = new GameObject(name).AddComponent<AudioManager>();
+				manager.SOUNDS_PATH = "Sounds";
+				manager.AUDIO_SOURCES = 2;
+				manager.Initialize();
+				return manager;
+			};
 			TestHost.Boot();
 			PlayerPrefs.SetInt("AudioEnabled", 0);
-			AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
-			audio.SOUNDS_PATH = "Sounds";
-			audio.AUDIO_SOURCES = 2;
-			audio.Initialize();
+			AudioManager audio = offInInspector("Audio");
 			audio.PlayMusic("interface");
 			AudioSource music = System.Array.Find(audio.GetComponentsInChildren<AudioSource>(), s => s.loop);
 			Assert.False(music.isPlaying);
@@ -330,11 +336,7 @@ public class MenuTests
 			Assert.Contains(audio.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "click");
 
 			PlayerPrefs.SetInt("AudioEnabled", 1);
-			AudioManager saved = new GameObject("SavedAudio").AddComponent<AudioManager>();
-			saved.SOUNDS_PATH = "Sounds";
-			saved.AUDIO_SOURCES = 2;
-			saved.Initialize();
-			Assert.True(saved.AudioEnabled);
+			Assert.True(offInInspector("SavedAudio").AudioEnabled);
 			log.Clean();
 		}
 	}
