@@ -57,8 +57,8 @@ public class Ball : MonoBehaviour
         collider.enabled = false;
         GetComponent<MeshRenderer>().enabled = false;
 
-        Vector3 position_0 = gameManager.PlayerPosition;
-        transform.position = new Vector3(position_0.x, 0.17f, position_0.z);
+        Vector3 playerPos = gameManager.PlayerPosition;
+        transform.position = new Vector3(playerPos.x, 0.17f, playerPos.z);
         
         shootResult = ShootResultInfo.nothing;
         lastShootTime = -1;
@@ -210,24 +210,24 @@ public class Ball : MonoBehaviour
             }
 
             // Get the vector to make a correction
-            Vector3 desiredSpot = Utils.ComputeStartVel(inputManager.BallStartPos, inputManager.LaunchInputPos);
-            System.Nullable<Vector3> pred = Utils.PredictPosByY(inputManager.BallStartPos, desiredSpot, basket.transform.position.y);
-            float value = 0;
+            Vector3 startVel = Utils.ComputeStartVel(inputManager.BallStartPos, inputManager.LaunchInputPos);
+            System.Nullable<Vector3> pred = Utils.PredictPosByY(inputManager.BallStartPos, startVel, basket.transform.position.y);
+            float correction = 0;
             if (pred != null)
             {
-                Vector3 pred2 = (Vector3)pred;
+                Vector3 predPos = (Vector3)pred;
 
                 // There are problems with height jumpers and the correction. The corrections
                 // need to be only in the XZ plane, no matter the y values.
-                pred2.y = 0.0f;
-                // Same fix for the pos and the desiredspot
+                predPos.y = 0.0f;
+                // Same fix for the basket position and the predicted spot
                 Vector3 diff = basket.transform.position - inputManager.BallStartPos;
-                float goodMagH = new Vector3(diff.x, 0.0f, diff.z).magnitude;
-                Vector3 diff2 = pred2 - inputManager.BallStartPos;
-                float newPredFromBallDistanceH = new Vector3(diff2.x, 0.0f, diff2.z).magnitude;
+                float basketDistanceH = new Vector3(diff.x, 0.0f, diff.z).magnitude;
+                Vector3 predDiff = predPos - inputManager.BallStartPos;
+                float newPredFromBallDistanceH = new Vector3(predDiff.x, 0.0f, predDiff.z).magnitude;
                 // Correction only applies when the predicted landing spot at hoop height lies
                 // farther out horizontally than the hoop itself; short shots are never corrected.
-                if (newPredFromBallDistanceH > goodMagH)
+                if (newPredFromBallDistanceH > basketDistanceH)
                 {
                     // Only high aims (more than half a unit above the hoop) get help, so flat or
                     // low shots keep their raw direction.
@@ -235,7 +235,7 @@ public class Ball : MonoBehaviour
                     {
                         // Ramps from 0 to 1 once the overshoot passes 0.35: e.g. an overshoot of
                         // 0.55 gives (0.55-0.35)*2.5 = 0.5, and anything from 0.75 up clamps to 1.
-                        value = Mathf.Clamp01((newPredFromBallDistanceH - goodMagH - 0.35f) * 5.0f / 2.0f);
+                        correction = Mathf.Clamp01((newPredFromBallDistanceH - basketDistanceH - 0.35f) * 5.0f / 2.0f);
                         diff.y = 0.0f;
                         // Rotates around +Y or -Y depending on which side of the court the ball
                         // starts, so the offset point swings toward that side.
@@ -248,13 +248,13 @@ public class Ball : MonoBehaviour
                         correctedBasketDiff.y = 0.0f;
                         // The angle between the true and corrected hoop directions is scaled by
                         // the ramp, so the correction grows smoothly from zero.
-                        value = Vector3.Angle(diff, correctedBasketDiff) * value;
+                        correction = Vector3.Angle(diff, correctedBasketDiff) * correction;
 
                         // The sign flips for starts on the negative X side, so the correction
                         // turns the same way relative to the hoop from either side.
                         if (inputManager.BallStartPos.x < 0)
                         {
-                            value = -value;
+                            correction = -correction;
                         }
                     }
                 }
@@ -262,7 +262,7 @@ public class Ball : MonoBehaviour
 
             // Called every aiming frame, including with 0, so an earlier correction is cleared
             // when the aim no longer overshoots.
-            inputManager.InputCorrection(value);
+            inputManager.InputCorrection(correction);
         }
 
         // Nothing to track when no shot is timed and the launch has already ended.

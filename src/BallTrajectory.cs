@@ -74,7 +74,6 @@ public class BallTrajectory : MonoBehaviour
         // One dot slot per sample point, so dot index i matches sample i in DrawTrajectory.
         int iDotCount = (int)PRECISION;
         m_aDots = new GameObject[iDotCount];
-        Vector3 v3Rotation = new Vector3(0, 0, 90);
         for (int i = 0; i < iDotCount; i++)
         {
             m_aDots[i] = Instantiate(DotPrefab) as GameObject;
@@ -216,7 +215,7 @@ public class BallTrajectory : MonoBehaviour
         Vector3 startVel = Utils.ComputeStartVel(inputManager.BallStartPos, inputManager.LaunchInputPos);
         // The ghost always shows a fixed 1.8 range; the live line uses the game-type range, which
         // also picks its material.
-        float STAGE_VIEW_RANGE = (pPolyline == polylineGhost) ? GHOST_VIEW_RANGE : getStageViewRange();
+        float viewRange = (pPolyline == polylineGhost) ? GHOST_VIEW_RANGE : getStageViewRange();
 
         Vector3 inputDiff = (inputManager.LaunchInputPos - inputManager.BallStartPos);
         inputDiff.y = 0;
@@ -224,7 +223,7 @@ public class BallTrajectory : MonoBehaviour
         // Converts the view range into a time parameter by scaling with the ratio of aimed
         // horizontal distance to horizontal launch speed; e.g. range 1, aim 6 and speed 12 give
         // 0.5.
-        float dist = STAGE_VIEW_RANGE * norm / (new Vector3(startVel.x, 0, startVel.z)).magnitude;
+        float endTime = viewRange * norm / (new Vector3(startVel.x, 0, startVel.z)).magnitude;
 
         Vector3 dirCamera = (camGo.transform.position - trajectoryArrow.transform.position).normalized;
         // Dots and arrow scale with field of view so they keep a steady screen size; 40 degrees is
@@ -236,7 +235,7 @@ public class BallTrajectory : MonoBehaviour
             {
                 trajectoryArrow.SetActive(true);
             }
-            trajectoryArrow.transform.position = Utils.PredictTrajectoryAtTime(inputManager.BallStartPos, startVel, dist);
+            trajectoryArrow.transform.position = Utils.PredictTrajectoryAtTime(inputManager.BallStartPos, startVel, endTime);
             trajectoryArrow.transform.LookAt(camGo.transform.position, Vector3.up);
             trajectoryArrow.transform.Rotate(Vector3.right, 45);
             trajectoryCross.transform.position = trajectoryArrow.transform.position;
@@ -275,7 +274,7 @@ public class BallTrajectory : MonoBehaviour
         SetDotsEnabled(false);
         for (int i = 0; i < PRECISION; i++)
         {
-            Vector3 localEndPos = Utils.PredictTrajectoryAtTime(inputManager.BallStartPos, startVel, dist * i / PRECISION);
+            Vector3 localEndPos = Utils.PredictTrajectoryAtTime(inputManager.BallStartPos, startVel, endTime * i / PRECISION);
 
             if (pPolyline != polylineGhost) // disable dots on ghost mode
             {

@@ -198,14 +198,14 @@ public class PlayerAnimation : MonoBehaviour
         {
             // Wraps the looping clip's accumulated time into one cycle; for example, with a 1.0s
             // clip, a time of 3.5 gives 0.5.
-            float tambouilleModulus = m_pAnimation["IdleWithBall"].time % m_pAnimation["IdleWithBall"].length;
+            float loopTime = m_pAnimation["IdleWithBall"].time % m_pAnimation["IdleWithBall"].length;
 		
             if (actionTaked == false)
             {
                 // Plays the bounce sound once while the loop passes through the 0.45 to 0.55
                 // window. actionTaked blocks repeats inside the same window and is cleared only
                 // after leaving it.
-                if (tambouilleModulus > 0.45f && tambouilleModulus < 0.55f)
+                if (loopTime > 0.45f && loopTime < 0.55f)
                 {
                     m_pPlayerAnimation.PlayBallBounceSnd();
                     actionTaked = true;
@@ -213,7 +213,7 @@ public class PlayerAnimation : MonoBehaviour
             }
             else
             {
-                if (tambouilleModulus > 0.45f && tambouilleModulus < 0.55f) {}
+                if (loopTime > 0.45f && loopTime < 0.55f) {}
                 else
                 {
                     actionTaked = false;

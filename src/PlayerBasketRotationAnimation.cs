@@ -43,8 +43,7 @@ public class PlayerBasketRotationAnimation : MonoBehaviour
         // before setup.
         m_pStateMachine = new AnimationsFSM(this, player.animation, transform.position);
 		
-		GameObject _clothGo = GameObject.FindGameObjectWithTag("Cloth");
-		clothController = _clothGo.GetComponent<ClothController>();
+		clothController = GameObject.FindGameObjectWithTag("Cloth").GetComponent<ClothController>();
     }
 
     public void SetState(State eState)
@@ -360,8 +359,7 @@ public class PlayerBasketRotationAnimation : MonoBehaviour
         void OnObstacleEndExit(AnimationsFSM self, float time)
         {
             m_pPlayerAnimation.clothController.DisableCloth();
-            float angle = 90.0f;
-            m_pPlayerAnimation.basketRot = Quaternion.AngleAxis(angle, Vector3.up);
+            m_pPlayerAnimation.basketRot = Quaternion.AngleAxis(90.0f, Vector3.up);
             m_pPlayerAnimation.basketAnim.transform.rotation = m_pPlayerAnimation.basketRot;
             m_pPlayerAnimation.clothController.EnableCloth();
         }

@@ -33,8 +33,7 @@ public class PlayerBasketUpDownAnimation : MonoBehaviour
     public void OnStart()
     {
         m_pStateMachine = new AnimationsFSM(this, player.animation, transform.position);
-        GameObject pCloth = GameObject.FindGameObjectWithTag("Cloth");
-        clothController = pCloth.GetComponent<ClothController>();
+        clothController = GameObject.FindGameObjectWithTag("Cloth").GetComponent<ClothController>();
     }
 
     public enum State

@@ -150,11 +150,11 @@ public class PlayerGfxConfiguration : MonoBehaviour {
 					{
 						// The child chain is fixed by the rig; if any named bone or GetChild index
 						// is missing, Find returns null and the next call throws.
-						Transform mesh = childOfChild.Find("Bip01 Pelvis").GetChild(0);
-						leftSpring = mesh.Find("Bip01 L Thigh").GetChild(0).GetChild(0).Find("molla_L").gameObject;
-						rightSpring = mesh.Find("Bip01 R Thigh").GetChild(0).GetChild(0).Find("molla_R").gameObject;
+						Transform spine = childOfChild.Find("Bip01 Pelvis").GetChild(0);
+						leftSpring = spine.Find("Bip01 L Thigh").GetChild(0).GetChild(0).Find("molla_L").gameObject;
+						rightSpring = spine.Find("Bip01 R Thigh").GetChild(0).GetChild(0).Find("molla_R").gameObject;
 						
-						Transform head = mesh.Find("Bip01 Spine1").GetChild(0).GetChild(0).Find("Bip01 Head");
+						Transform head = spine.Find("Bip01 Spine1").GetChild(0).GetChild(0).Find("Bip01 Head");
 						band = head.Find("band").gameObject;
 						beard = head.Find("beard").gameObject;
 						moustache = head.Find("moustache").gameObject;

@@ -198,10 +198,10 @@ public class PlayerJumpingAnimation : MonoBehaviour
 
             Vector3 delta = basketPos - playerPos;
             delta.y = 0.0f;
-            float m = delta.magnitude;
+            float distance = delta.magnitude;
             // Jump height scales with the horizontal shot distance: 1.5 at 3 units or closer, 5.0
             // at 13 or farther; at 8 units it is 1.5 + 3.5 * 0.5 = 3.25.
-            jumpHeight = 1.5f + 3.5f * Mathf.Clamp((m - 3.0f) * 0.1f, 0.0f, 1.0f);
+            jumpHeight = 1.5f + 3.5f * Mathf.Clamp((distance - 3.0f) * 0.1f, 0.0f, 1.0f);
 
             // Stands 55% of the way from the shooter to the basket, raised 0.15, and faces the
             // shooter.

@@ -21,9 +21,6 @@ public class PlayersManager : MonoBehaviour
 		// Looking at a point at y 0 keeps the turn around the vertical axis only.
 		gameObject.transform.LookAt( new Vector3(basket.transform.position.x, 0f,basket.transform.position.z) );
 		
-		Vector3 basketDirection = (basket.transform.position - transform.position);
-		basketDirection.y = 0f;
-
 		inputManager.BallStartPos = playerGo.GetComponent<PlayerAnimation>().ComputeBallStartPos();
 		
 		playerGo.GetComponent<PlayerAnimation>().SetState(PlayerAnimation.State.IDLE_WITH_BALL);
@@ -71,9 +68,7 @@ public class PlayersManager : MonoBehaviour
 	
 	void OnShootDirChanged(Vector3 newShootDir)
 	{
-		Quaternion newRot = Quaternion.LookRotation(newShootDir);
-		
-		gameObject.transform.rotation = newRot;
+		gameObject.transform.rotation = Quaternion.LookRotation(newShootDir);
 	}
 	
 	void FreezeAll()
