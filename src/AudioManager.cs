@@ -35,7 +35,7 @@ public class AudioManager : MonoBehaviour
 	// Fading stuff
 	private bool m_bFadeMusic;
 	private float m_fFadeStartTime;
-	private float m_fFadeEndTime;
+	private float m_fFadeDuration;
 	private float m_fFadeStartVolume;
 
 	// Delayed music timing
@@ -183,15 +183,15 @@ public class AudioManager : MonoBehaviour
 	}
 
 	// Stop Music
-	public virtual void FadeOutMusic(float fFadeEndTime)
+	public virtual void FadeOutMusic(float fFadeDuration)
 	{
 		if(m_pMusic != null)
 		{
 			// Init Fading
 			m_bFadeMusic = true;
-			// Despite the name, this value is a duration in seconds. Update divides elapsed time
-			// by it, so zero divides by zero (NaN) or gives infinity for the volume fraction.
-			m_fFadeEndTime = fFadeEndTime;
+			// A duration in seconds. Update divides elapsed time by it, so zero divides by zero
+			// (NaN) or gives infinity for the volume fraction.
+			m_fFadeDuration = fFadeDuration;
 			m_fFadeStartTime = TimeManager.Instance.MasterSource.TotalTime;
 			m_fFadeStartVolume = m_pMusic.volume;
 		}
@@ -595,7 +595,7 @@ public class AudioManager : MonoBehaviour
 		if(m_bFadeMusic == true && m_pMusic != null)
 		{
 			// Applying fading over the music
-			float fFadePerc = 1.0f - Mathf.Clamp01((TimeManager.Instance.MasterSource.TotalTime - m_fFadeStartTime) / m_fFadeEndTime);
+			float fFadePerc = 1.0f - Mathf.Clamp01((TimeManager.Instance.MasterSource.TotalTime - m_fFadeStartTime) / m_fFadeDuration);
 			m_pMusic.volume = fFadePerc * m_fFadeStartVolume;
 			
 			// Completed fade event			
@@ -633,7 +633,7 @@ public class AudioManager : MonoBehaviour
 			for(int i = 0; i < iDims; i++)
 			{
 				// Sound object
-				AudioSource source = (AudioSource)m_kDelayedSoundsList[i];
+				AudioSource source = m_kDelayedSoundsList[i];
 				
 				// Applying fade out
 				source.volume -= TimeManager.Instance.MasterSource.DeltaTime / m_kDelayedSoundsFadeTimes[i];

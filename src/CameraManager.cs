@@ -229,9 +229,8 @@ public class CameraManager : Manager<CameraManager>
 
     void OnLevelStarted()
     {
-		GameObject gameObjectLevelManager = GameObject.FindGameObjectWithTag("LevelsManager");
 		// Throws if no object has the LevelsManager tag.
-		levelsManager = gameObjectLevelManager.GetComponent<LevelsManager>();
+		levelsManager = GameObject.FindGameObjectWithTag("LevelsManager").GetComponent<LevelsManager>();
 	}
 
     public void StartInterpolation(CamStates camState, float interTime)

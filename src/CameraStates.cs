@@ -174,9 +174,7 @@ public class CameraStates : MonoBehaviour {
 	private void OnLevelStarted(){
 		gameManager = GameObject.FindGameObjectWithTag ("GameManagers").GetComponent<GameManager> ();
 		soundsManager = GameObject.FindGameObjectWithTag ("GameManagers").GetComponent<GameAudioManager> ();
-		GameObject lv = GameObject.FindGameObjectWithTag ("LevelsManager");
-
-		inputManager = lv.GetComponent<InputManager>();
+		inputManager = GameObject.FindGameObjectWithTag ("LevelsManager").GetComponent<InputManager>();
 
 		gameManager.FlashesSpeed = GameManager.StadiumFlashesSpeed.NORMAL;
 		gameManager.FlashesCategory = GameManager.StadiumFlashesCategory.ALL_STADIUM;
@@ -491,9 +489,9 @@ public class CameraStates : MonoBehaviour {
 		// view 40.
 		Vector3 dir = basketPos - ballPos;
 		dir.y = 0f;
-		float l = dir.magnitude;
+		float distance = dir.magnitude;
 
-		float distance01 = Mathf.Clamp((l - 2f)/(11f - 2f), 0f, 1f);
+		float distance01 = Mathf.Clamp((distance - 2f)/(11f - 2f), 0f, 1f);
 
 		orthoDistance = 5.5f + (19.5f - 5.5f) * distance01;
 		lookAtFactor = (0.7f - 0.1f * distance01);

@@ -182,7 +182,7 @@ public class GameAudioManager : AudioManager
         }
 	}
 	
-	void PlayCrowdClap(int n)
+	void PlayCrowdClap(int combo)
 	{
 		// Hacky but need to distinguish between easy mode and hell mode
 		if(gameManager.GameType == GameManager.GameTypes.EASY)
@@ -205,7 +205,7 @@ public class GameAudioManager : AudioManager
 		if(this.ingameSoundsEnabled)
         {
             // Clapping starts from a combo of 6, and then plays half the time.
-            if(n < 6)
+            if(combo < GameManager.MAX_COMBO)
             {
                 return;
             }

@@ -289,8 +289,7 @@ public class GameManager : Manager<GameManager>
 		
 		gameHUD.bonus.SetActive(false);
 		
-		string strText = localizationsManager.GetString("{flyer_out}");
-		flyersManager.CreateTextFlyer(strText);
+		flyersManager.CreateTextFlyer(localizationsManager.GetString("{flyer_out}"));
 		
 		Debug.Log("ON MISSED");
 		
@@ -390,7 +389,7 @@ public class GameManager : Manager<GameManager>
 		} else {
 			// Reaching combo 6 destroys the backboard instead of lighting it; a fire effect
 			// already running is cleared first.
-			if (comboCounter >= 6) {
+			if (comboCounter >= MAX_COMBO) {
 				explosionEnabled = true;
 			}
 		}
@@ -750,8 +749,7 @@ public class GameManager : Manager<GameManager>
 		// The basket is forced to a fixed rotation and height before the player position and the
 		// OnSetup broadcast are computed, so every stage is laid out from the same reference pose.
 		Quaternion basketRootOldRotation = basketRoot.transform.rotation;
-		Quaternion rot = Quaternion.AngleAxis(shotAngle, Vector3.up);
-		basketRoot.transform.rotation = rot;
+		basketRoot.transform.rotation = Quaternion.AngleAxis(shotAngle, Vector3.up);
 		
 		GameObject basketUpDown = GameObject.FindGameObjectWithTag("BasketUpDownRoot");
 		Vector3 oldPos = basketUpDown.transform.localPosition;
@@ -835,8 +833,7 @@ public class GameManager : Manager<GameManager>
 		
 		float shotAngle = 90.0f;
 		Quaternion basketRootOldRotation = basketRoot.transform.rotation;
-		Quaternion rot = Quaternion.AngleAxis(shotAngle, Vector3.up);
-		basketRoot.transform.rotation = rot;
+		basketRoot.transform.rotation = Quaternion.AngleAxis(shotAngle, Vector3.up);
 		
 		GameObject basketUpDown = GameObject.FindGameObjectWithTag("BasketUpDownRoot");
 		Vector3 oldPos = basketUpDown.transform.localPosition;
@@ -1615,8 +1612,7 @@ public class GameManager : Manager<GameManager>
 		{
 			// asyncOp.progress normally stays below 1 until activation, so the percentage may not
 			// reach 100 inside this loop.
-			float streamPerc = (asyncOp.progress * 100.0f);
-			int perc = Mathf.RoundToInt(streamPerc);
+			int perc = Mathf.RoundToInt(asyncOp.progress * 100.0f);
 
 			if(LoadingPageUI == null)
 			{
@@ -1679,12 +1675,10 @@ public class GameManager : Manager<GameManager>
 	
 	public void GiveBonus(BonusTypes eType)
     {
-		string str = string.Empty;
-		
 		if (eType == BonusTypes.HELP_TRAIL)
         {
 			
-			flyersManager.CreateSmallFlyer(str + localizationsManager.GetString("{helptrail}"));
+			flyersManager.CreateSmallFlyer(localizationsManager.GetString("{helptrail}"));
 			
 			BallTrajectory.EnableHelp();
 			resetTrailBonus = false;
@@ -1696,14 +1690,14 @@ public class GameManager : Manager<GameManager>
             {
 				gameOverType = GameOverTypes.None;
 			}
-			flyersManager.CreateSmallFlyer(str + "+ 10 " + localizationsManager.GetString("{flyer_time_bonus}"));
+			flyersManager.CreateSmallFlyer("+ 10 " + localizationsManager.GetString("{flyer_time_bonus}"));
 		}else if (eType == BonusTypes.CURRENCY)
         {
 			int cBonus = 200;
 			
 			UpdateScore(score + cBonus);
 			
-			string text = str + "+" + cBonus;
+			string text = "+" + cBonus;
 			flyersManager.CreateSmallFlyer(text);
 			
 			GameAudioManager.Instance.PlaySound("bonus_money");

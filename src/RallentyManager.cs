@@ -82,15 +82,15 @@ public class RallentyManager : MonoBehaviour
 
     private void UpdateRallenty( float time )
     {
-        // dt is the elapsed fraction of the span. Going from 1 to 0.2 over 0.5 s, at 0.25 s the
+        // progress is the elapsed fraction of the span. Going from 1 to 0.2 over 0.5 s, at 0.25 s the
         // multiplier is 0.6 and fixedDeltaTime is 0.6 times the base.
-        float dt = (time - startRallentyTimer) / rallentyIntT;
+        float progress = (time - startRallentyTimer) / rallentyIntT;
 
         // Past the span, the exact target is set and the timer goes back to -1, which stops
         // updates.
-        if( dt > 1 )
+        if( progress > 1 )
         {
-            dt = 1;
+            progress = 1;
             startRallentyTimer = -1;
 
             TimeManager.Instance.MasterSource.TimeMultiplier = rallentyTo;
@@ -98,7 +98,7 @@ public class RallentyManager : MonoBehaviour
         }
         else
         {
-            float newVal = rallentyStart + ((rallentyTo - rallentyStart) * dt);            
+            float newVal = rallentyStart + ((rallentyTo - rallentyStart) * progress);            
             
             TimeManager.Instance.MasterSource.TimeMultiplier = newVal;
 
