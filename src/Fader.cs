@@ -72,8 +72,7 @@ public class Fader : MonoBehaviour
 	
 	void Start ()
 	{
-		GameManager gameMgr = Manager <GameManager>.Get();
-		gameMgr.fader = this;
+		Manager<GameManager>.Get().fader = this;
 				
 		float width = Screen.width / 4.0f;
 		float height = Screen.height / 4.0f;

@@ -98,7 +98,7 @@ public class FlyersManager : Manager<FlyersManager>
 		Transform animObject = flyerLabel.transform.FindChild("animation").transform;
 
 		// Create the label foreach state
-		UITextField textFieldTemp = animObject.FindChild("textField").GetComponent<UITextField>();
+		UITextField textFieldLabel = animObject.FindChild("textField").GetComponent<UITextField>();
 		UITextField textFieldNumber = animObject.FindChild("textFieldNumber").GetComponent<UITextField>();
         textFieldNumber.text = strScoreText;
 		string flyerString = string.Empty;
@@ -106,7 +106,7 @@ public class FlyersManager : Manager<FlyersManager>
 		// number.
 		if(eType == FlyerType.GREAT_SHOT)
 		{
-            textFieldTemp.color = GreatShotColor;
+            textFieldLabel.color = GreatShotColor;
             textFieldNumber.color = GreatShotColor;
 
             animObject.FindChild("svolaz_good").gameObject.SetActive(true);
@@ -119,15 +119,15 @@ public class FlyersManager : Manager<FlyersManager>
             animObject.FindChild("svolaz_good").gameObject.SetActive(false);
             animObject.FindChild("svolaz_perfect").gameObject.SetActive(true);
 
-            textFieldTemp.color = PerfectShotColor;
+            textFieldLabel.color = PerfectShotColor;
             textFieldNumber.color = PerfectShotColor;
             flyerString = m_pLocManager.GetString("{flyer_perfect}");            
         }
 
-        textFieldTemp.text = flyerString;
+        textFieldLabel.text = flyerString;
 
         // Apply the text parameters
-        textFieldTemp.ApplyParameters();
+        textFieldLabel.ApplyParameters();
         textFieldNumber.ApplyParameters();
 	}
     
@@ -141,13 +141,13 @@ public class FlyersManager : Manager<FlyersManager>
 		textField.text = strText;
 		
 		GameObject[] smallFlyers = GameObject.FindGameObjectsWithTag("Flyer_SMALL");
-		float flyerHeight = flyerLabel.transform.localScale.y/2;
+		float halfFlyerHeight = flyerLabel.transform.localScale.y/2;
 		if( smallFlyers.Length > 0 )
 		{
 			// This moves the flyer down half its scale height for each small flyer beyond the
 			// first. Example: height 0.5 with 3 found gives a shift of 0.5*3-0.5 = 1.0 down. The
 			// count includes this flyer only if its prefab carries the Flyer_SMALL tag.
-			flyerLabel.transform.position = new Vector3( flyerLabel.transform.position.x, flyerLabel.transform.position.y - flyerHeight * smallFlyers.Length + flyerHeight, flyerLabel.transform.position.z );
+			flyerLabel.transform.position = new Vector3( flyerLabel.transform.position.x, flyerLabel.transform.position.y - halfFlyerHeight * smallFlyers.Length + halfFlyerHeight, flyerLabel.transform.position.z );
 		}
 	}
 

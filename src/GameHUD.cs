@@ -43,21 +43,19 @@ public class GameHUD : MonoBehaviour
     private GameManager.BonusTypes currentBonusType;
 
     public static bool IsBonusActive;
-    private float bonusTimeLeft;
+    private float bonusDeadline;
 	
 	public static bool HasMissedShot = false;
 
     void Awake()
     {
-        GameManager pManager = Manager<GameManager>.Get();
-        pManager.gameHUD = this;
+        Manager<GameManager>.Get().gameHUD = this;
 
         // The bar's initial x scale is taken as its full width; UpdateBonus scales it relative to
         // this.
         bonusBarWidth = bonusBar.transform.localScale.x;
 
-        Color timeColor = tfTime.GetComponent<UITextField>().color;
-        oldTimeColor = timeColor;
+        oldTimeColor = tfTime.GetComponent<UITextField>().color;
     }
 
     public static GameManager.BonusTypes ActiveBonusType;
@@ -66,7 +64,6 @@ public class GameHUD : MonoBehaviour
     {
         Debug.Log("GameHUD::Initialize");
 
-        GameManager pManager = Manager<GameManager>.Get();
         // The bonus type is stored both in the static ActiveBonusType for other code and in
         // currentBonusType for FindBonusName.
         GameManager.BonusTypes bonusType = StageInfo.GetValue<GameManager.BonusTypes>(ref kStageInfo.BonusType);
@@ -100,25 +97,25 @@ public class GameHUD : MonoBehaviour
         IsBonusActive = bonus.activeSelf;
         // The deadline is now plus the stage timeout plus 2.5 seconds; e.g. timeout 5 at time 100
         // gives 107.5.
-        bonusTimeLeft = TimeManager.Instance.MasterSource.TotalTime + bonusTimeout + 2.5f;
+        bonusDeadline = TimeManager.Instance.MasterSource.TotalTime + bonusTimeout + 2.5f;
     }
 
     void UpdateBonus()
     {
         // Seconds remaining until the bonus deadline; negative once it has passed.
-        float curTime = bonusTimeLeft - TimeManager.Instance.MasterSource.TotalTime;
+        float timeLeft = bonusDeadline - TimeManager.Instance.MasterSource.TotalTime;
 
         // The bar width assumes a 10-second full span: 5 seconds left with width 2 gives scale 1.
         // It grows past full above 10 seconds and turns negative after the deadline.
-        bonusBar.transform.localScale = new Vector3(((curTime * bonusBarWidth) / 10f), bonusBar.transform.localScale.y, bonusBar.transform.localScale.z);
+        bonusBar.transform.localScale = new Vector3(((timeLeft * bonusBarWidth) / 10f), bonusBar.transform.localScale.y, bonusBar.transform.localScale.z);
 
         // Mathf.Round returns a whole number, so the modulo is always zero and this never returns
         // early.
-        if (Mathf.Round(curTime) % 1 != 0) return;
+        if (Mathf.Round(timeLeft) % 1 != 0) return;
 
         // Once time runs out the bonus is hidden, and IsBonusActive follows the bonus object's
         // state every frame.
-        if (curTime <= 0) bonus.SetActive(false);
+        if (timeLeft <= 0) bonus.SetActive(false);
         IsBonusActive = bonus.activeSelf;
     }
 
@@ -303,10 +300,10 @@ public class GameHUD : MonoBehaviour
 			kTextFieldsArray[i].text = strText;
 		}
 		
-		Animation children = ComboFlyer.GetComponentInChildren<Animation>();
-		children["SvolazCombo"].normalizedTime = 0.0f;
-		children.Sample();
-		children.Play();
+		Animation flyerAnimation = ComboFlyer.GetComponentInChildren<Animation>();
+		flyerAnimation["SvolazCombo"].normalizedTime = 0.0f;
+		flyerAnimation.Sample();
+		flyerAnimation.Play();
 	}
 	
 	void Update()

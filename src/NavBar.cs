@@ -54,9 +54,7 @@ public class NavBar : MonoBehaviour
     
         Application.ExternalEval("window.open('http://www.games-portal.example','_blank')");
         
-        GameManager gameMgr = Manager <GameManager>.Get();
-        
-        gameMgr.OnNorronorBtnClick();
+        Manager<GameManager>.Get().OnNorronorBtnClick();
 	}
 
 	void OnEnable(){

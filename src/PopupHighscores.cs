@@ -29,13 +29,13 @@ public class PopupHighscores : MonoBehaviour
 	
 	void OnShow(UIPopup pPopup)
 	{
-		Animation animation = gameObject.GetComponentInChildren<Animation>();
-		if (animation != null)
+		Animation pAnimation = gameObject.GetComponentInChildren<Animation>();
+		if (pAnimation != null)
 		{
 			// Rewinds the enter clip to its first frame and samples it, so the popup starts from
 			// that pose each time. The child Animation must have a clip named "HelpPage_ENTER".
-			animation["HelpPage_ENTER"].normalizedTime = 0;
-			animation.Sample();
+			pAnimation["HelpPage_ENTER"].normalizedTime = 0;
+			pAnimation.Sample();
 		}
 	}
 	

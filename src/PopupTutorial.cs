@@ -131,21 +131,21 @@ public class PopupTutorial : MonoBehaviour
 
     void Update()
     {
-        // chekClick stays true when nothing relevant was pressed, and then the method returns
-        // early.
-        bool chekClick = true;
+        // nothingPressed stays true when nothing relevant was pressed, and then the method
+        // returns early.
+        bool nothingPressed = true;
         if (Input.GetKeyDown(KeyCode.Space))
         {
-            chekClick = false;
+            nothingPressed = false;
         }
         else if (Input.GetMouseButtonDown(0))
         {
             // Check if not clicked on logo
             if (Input.mousePosition.y >= 65.0f || Input.mousePosition.x > 160.0f)
-                chekClick = false;
+                nothingPressed = false;
         }
 
-        if (chekClick)
+        if (nothingPressed)
             return;
 
         // Keys only act while either the small tutorial or the spacebar prompt is visible; with

@@ -71,8 +71,7 @@ public class PopupUnlock : MonoBehaviour
 		
 		if(hasPlayerUnlocked && m_bUnlockedMode)
 		{
-			string strText = m_strUnlockedMode + strNewLines + pManager.localizationsManager.GetString("{unlocked_character}");	
-			TextFieldBoth.text = 	strText;		
+			TextFieldBoth.text = m_strUnlockedMode + strNewLines + pManager.localizationsManager.GetString("{unlocked_character}");
 			TextFieldMode.text = string.Empty;
 			TextFieldChar.text = string.Empty;
 			Debug.Log("UNLOCKED BOTH");

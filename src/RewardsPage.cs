@@ -49,8 +49,6 @@ public class RewardsPage : MonoBehaviour {
 
 		GameManager game = Manager<GameManager>.Get();
 
-        GameAudioManager gam = GameAudioManager.Instance;
-
 		game.NavBarInGame.gameObject.SetActive(false);
 
 		// Rewinds the reward animation to its first frame and samples it, so the page starts from
@@ -69,9 +67,9 @@ public class RewardsPage : MonoBehaviour {
 
 		int currentScore = game.Score;
 		int timeSavedScore = 0;
-		int timeBonusCalculated = game.GetShotScore(game.GameType);
+		int shotScore = game.GetShotScore(game.GameType);
 		// For example, a session count of 5 with a shot score of 300 gives 1500.
-		int modeBonusScore = game.GetSession() * timeBonusCalculated;
+		int modeBonusScore = game.GetSession() * shotScore;
 		int totalScore = 0;
 
 		// TRUE_HELL has no target score, so the whole target block is hidden for it.
@@ -125,7 +123,7 @@ public class RewardsPage : MonoBehaviour {
 		//Mode Bonus
 		game.Localization.TranslateText(tfModeBonusLabel.GetComponent<UITextField>(), "{reward_mode_bonus}");
 		tfShots.GetComponent<UITextField>().text = game.GetSession().ToString();
-		tfShotsScore.GetComponent<UITextField>().text = timeBonusCalculated.ToString();
+		tfShotsScore.GetComponent<UITextField>().text = shotScore.ToString();
 		tfModeBonusScore.GetComponent<UITextField>().text = modeBonusScore.ToString();
 
 		//Total Score

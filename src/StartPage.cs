@@ -106,36 +106,31 @@ public class StartPage : MonoBehaviour
 	void OnBeginnerClick(Button kButton)
 	{
 		GameAudioManager.Instance.PlaySound("click");
-		GameManager gameManager = Manager<GameManager>.Get();
-		gameManager.StartGame(GameManager.GameTypes.EASY);
+		Manager<GameManager>.Get().StartGame(GameManager.GameTypes.EASY);
 	}
 	
 	void OnProClick(Button kButton)
 	{
 		GameAudioManager.Instance.PlaySound("click");
-		GameManager gameManager = Manager<GameManager>.Get();
-		gameManager.StartGame(GameManager.GameTypes.PRO);
+		Manager<GameManager>.Get().StartGame(GameManager.GameTypes.PRO);
 	}
 	
 	void OnTimeAttackClick(Button kButton)
 	{
 		GameAudioManager.Instance.PlaySound("click");
-		GameManager gameManager = Manager<GameManager>.Get();
-		gameManager.StartGame(GameManager.GameTypes.TIME_ATTACK);
+		Manager<GameManager>.Get().StartGame(GameManager.GameTypes.TIME_ATTACK);
 	}
 	
 	void OnHellClick(Button kButton)
 	{
 		GameAudioManager.Instance.PlaySound("click");
-		GameManager gameManager = Manager<GameManager>.Get();
-		gameManager.StartGame(GameManager.GameTypes.HELL);
+		Manager<GameManager>.Get().StartGame(GameManager.GameTypes.HELL);
 	}
 	
 	void OnTrueHellClick(Button kButton)
 	{
 		GameAudioManager.Instance.PlaySound("click");
-		GameManager gameManager = Manager<GameManager>.Get();
-		gameManager.StartGame(GameManager.GameTypes.TRUE_HELL);
+		Manager<GameManager>.Get().StartGame(GameManager.GameTypes.TRUE_HELL);
 	}
 	
 	void OnMoreGamesClick(Button kButton)
@@ -197,12 +192,9 @@ public class StartPage : MonoBehaviour
 		
 		TfPlayerName.text = pGfx.GetPlayerName(m_iPlayerSelectionIndex);
 		
-		GameManager gameManager = Manager<GameManager>.Get();
-		
 		LocalizationsManager translator = Manager<LocalizationsManager>.Get();
-		string n = m_iPlayerSelectionIndex.ToString();
 		// The key comes from the index, so index 3 reads "{unlock_character_look_3}".
-		TfUnlockText.text = translator.GetString("{unlock_character_look_"+n+"}");
+		TfUnlockText.text = translator.GetString("{unlock_character_look_"+m_iPlayerSelectionIndex+"}");
 		
 		// A locked character disables every mode button, including modes unlocked in SetupButtons.
 		ButtonBeginner.State =  isUnlocked ?  Button.StateType.Up : Button.StateType.Disabled;
