@@ -47,8 +47,8 @@ public class LevelsManager : MonoBehaviour
 	
 	void OnLevelStarted() 
 	{
-		GameObject playersManager = GameObject.FindGameObjectWithTag("Players");
-		PlayersManager pm = playersManager.GetComponent<PlayersManager>();
+		GameObject playersGo = GameObject.FindGameObjectWithTag("Players");
+		PlayersManager pm = playersGo.GetComponent<PlayersManager>();
 		pm.playerGo.GetComponent<PlayerGfxConfiguration>().SetBallTexture(ballTexture);
 	
 		GameObject ball = GameObject.FindGameObjectWithTag("Ball");
@@ -60,9 +60,8 @@ public class LevelsManager : MonoBehaviour
 	{ 
 		GameObject go = GameObject.FindGameObjectWithTag("GameManagers");
 		GameManager gameManager = go.GetComponent<GameManager>(); 
-		string sXmlText = gameManager.StageInfoXMLText;  
 		
-		m_kStages = XMLLoader.LoadStageXML(this, sXmlText);
+		m_kStages = XMLLoader.LoadStageXML(this, gameManager.StageInfoXMLText);
 	}
 	
 	void Awake()

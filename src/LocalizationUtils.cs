@@ -27,10 +27,7 @@ public class LocalizationUtils : MonoBehaviour
                
         if (m_kLocalizedTextsHash.ContainsKey(pTextField))
         {
-            LocalizedText localText;
-            m_kLocalizedTextsHash.TryGetValue(pTextField, out localText);
-            localText = new LocalizedText(pTextField,strSymbol);
-            m_kLocalizedTextsHash[pTextField] = localText;
+            m_kLocalizedTextsHash[pTextField] = new LocalizedText(pTextField,strSymbol);
         }
         else
         {

@@ -160,7 +160,7 @@ public class PlayerData
 		// nothing was saved or the stored value is 0.
 		playersUnlocked[0] = 1; // always unlock the first player !! hehehe
 		// current selected player !
-        playerId            = (int)PlayerPrefs.GetInt("playerId", 0 );
+        playerId            = PlayerPrefs.GetInt("playerId", 0 );
 
         firstTutorialShown = PlayerPrefs.GetInt("firstTutorialShown", firstTutorialShown );
 

@@ -95,24 +95,24 @@ public class XMLLoader
             if (firstFrequency != null) newStageInfo.ObstacleFirstFrequency = ParseOptionalFloat(firstFrequency.InnerText);
             
             string stringBonusType = node.SelectSingleNode("BonusType").InnerText.Trim();
-            string auxiliarString = string.Empty;
+            string bonusCodes = string.Empty;
 			
 			// NONE adds no ';', so "NONE TIME" becomes "0" joined straight to "1;" as "01;"; the
 			// numbers depend on the enum values.
-			if( stringBonusType.Contains("NONE") )				auxiliarString += string.Empty + (float)(int)GameManager.BonusTypes.NONE;
-			if( stringBonusType.Contains("TIME") )				auxiliarString += string.Empty + (float)(int)GameManager.BonusTypes.TIME + ";";
-			if( stringBonusType.Contains("HELP_TRAIL") )		auxiliarString += string.Empty + (float)(int)GameManager.BonusTypes.HELP_TRAIL + ";";
-			if( stringBonusType.Contains("CURRENCY") )			auxiliarString += string.Empty + (float)(int)GameManager.BonusTypes.CURRENCY + ";";
+			if( stringBonusType.Contains("NONE") )				bonusCodes += string.Empty + (int)GameManager.BonusTypes.NONE;
+			if( stringBonusType.Contains("TIME") )				bonusCodes += string.Empty + (int)GameManager.BonusTypes.TIME + ";";
+			if( stringBonusType.Contains("HELP_TRAIL") )		bonusCodes += string.Empty + (int)GameManager.BonusTypes.HELP_TRAIL + ";";
+			if( stringBonusType.Contains("CURRENCY") )			bonusCodes += string.Empty + (int)GameManager.BonusTypes.CURRENCY + ";";
 			
 			// The trailing ';' is cut so the string splits to one value or a pair.
-			if (auxiliarString.EndsWith(";")) auxiliarString = auxiliarString.Substring(0, auxiliarString.Length-1);
+			if (bonusCodes.EndsWith(";")) bonusCodes = bonusCodes.Substring(0, bonusCodes.Length-1);
 			
-			if (auxiliarString == string.Empty) Debug.LogError("XmlLoader::FillList --- Invalid BonusType ! ");
+			if (bonusCodes == string.Empty) Debug.LogError("XmlLoader::FillList --- Invalid BonusType ! ");
 			
 			// Goes through ParseFloatRange, so two types become a range: with values 1 and 3 the
 			// result is 1, 2 and 3, including the value between. Three or more types use only the
 			// first two.
-			float[] fTypes = ParseFloatRange( auxiliarString );
+			float[] fTypes = ParseFloatRange( bonusCodes );
             
             int    cycleend = fTypes.Length;
 			newStageInfo.BonusType = new GameManager.BonusTypes[ cycleend ];
