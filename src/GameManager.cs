@@ -1697,8 +1697,7 @@ public class GameManager : Manager<GameManager>
 			
 			UpdateScore(score + cBonus);
 			
-			string text = "+" + cBonus;
-			flyersManager.CreateSmallFlyer(text);
+			flyersManager.CreateSmallFlyer("+" + cBonus);
 			
 			GameAudioManager.Instance.PlaySound("bonus_money");
 		}

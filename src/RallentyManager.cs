@@ -82,8 +82,8 @@ public class RallentyManager : MonoBehaviour
 
     private void UpdateRallenty( float time )
     {
-        // progress is the elapsed fraction of the span. Going from 1 to 0.2 over 0.5 s, at 0.25 s the
-        // multiplier is 0.6 and fixedDeltaTime is 0.6 times the base.
+        // progress is the elapsed fraction of the span. Going from 1 to 0.2 over 0.5 s, at 0.25 s
+        // the multiplier is 0.6 and fixedDeltaTime is 0.6 times the base.
         float progress = (time - startRallentyTimer) / rallentyIntT;
 
         // Past the span, the exact target is set and the timer goes back to -1, which stops
